@@ -1,0 +1,64 @@
+using System;
+using System.Collections.Generic;
+using System.Text;
+using Newtonsoft.Json;
+using UnityEngine;
+
+/// <summary>
+/// Base OpenXR Bindings File with matching signature
+/// Basic JSON serialization/deserialization handling for the outer structure
+/// Binding types have their own Json Converter implementations
+/// </summary>
+[Serializable]
+public class OpenXrBindings : OpenXrJsonBase
+{
+    public static OpenXrBindings CreateFromJson(string jsonString)
+    {
+        var settings = new JsonSerializerSettings();
+        settings.Converters.Add(new BindingJsonConverter());
+        
+        var suggestedBindings = JsonConvert.DeserializeObject<OpenXrBindings>(jsonString, settings);
+
+        if (suggestedBindings is null)
+            throw new FormatException("JSON candidate deserialization failed");
+
+        if (suggestedBindings.application.name is null)
+            throw new FormatException("JSON candidate is missing the 'application.name' key");
+
+        if (suggestedBindings.bindings is null)
+            throw new FormatException("JSON candidate is missing the 'bindings' key");
+
+        foreach (var (key, value) in suggestedBindings.bindings)
+        foreach (var (key2, value2) in value)
+            value2.RemoveAll(item => item == null);
+
+        return suggestedBindings;
+    }
+
+    public string ToJsonString()
+    {
+        var stringBuilder = new StringBuilder();
+            
+        var jsonWriter = new JsonTextWriter(new System.IO.StringWriter(stringBuilder))
+        {
+            Indentation = 4,
+        };
+            
+        var jsonSerializer = new JsonSerializer()
+        {
+            Formatting = Formatting.Indented,
+            NullValueHandling = NullValueHandling.Ignore,
+        };
+        
+        jsonSerializer.Converters.Add(new BindingJsonConverter());
+            
+        jsonSerializer.Serialize(jsonWriter, this);
+
+        return stringBuilder.ToString();
+    }
+
+    [JsonProperty(Order = 30)]
+    public Config config = new Config();
+    [JsonProperty(Order = 40)]
+    public Dictionary<string, Dictionary<string, List<Binding>>> bindings = new Dictionary<string, Dictionary<string, List<Binding>>>();
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class PlayerIndexer : MonoBehaviour
+{
+    public int m_Index = -1;
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+using NetworkingShim;
+using SimpleJSON;
+using InControl;
+
+public class PlayerSpawner : MonoBehaviour
+{
+}

@@ -1,0 +1,24 @@
+using UnityEngine;
+
+public class Powerup : MonoBehaviour
+{
+    void Awake()
+    {
+
+    }
+
+    void Start()
+    {
+
+    }
+
+    void Update()
+    {
+
+    }
+
+    private void LateUpdate()
+    {
+
+    }
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class SpaceDestroy : MonoBehaviour {
+
+	void Start () {
+	
+	}
+	
+	void Update () {
+	
+	}
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class StationaryRotation : MonoBehaviour
+{
+	public Transform player;
+
+	void LateUpdate()
+	{
+	}
+}
