@@ -1,7 +1,7 @@
 using UnityEngine;
 using System;
 
-public partial class NetworkingShim
+namespace NetworkingShim
 {
     public partial class NetworkView : MonoBehaviour
     {
