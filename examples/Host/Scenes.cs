@@ -1,0 +1,9 @@
+// The scenes the Host can start, each built in code as its scene file would hold it.
+using UnityEngine;
+
+static class Scenes
+{
+    public static void Register()
+    {
+    }
+}

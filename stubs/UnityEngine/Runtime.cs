@@ -1,0 +1,204 @@
+// Plain stand-in of the engine's runtime statics, written for this project: Time, Input (driven by the Host),
+// KeyCode, Debug (prints `[Log] text` etc.), Application, Screen, Cursor, QualitySettings and Gizmos (records text).
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Globalization;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public static class Time
+    {
+        static readonly Stopwatch s_Clock = Stopwatch.StartNew();
+        public static float time { get; private set; }
+        public static float deltaTime { get; internal set; }
+        public static float unscaledDeltaTime { get; private set; }
+        public static float unscaledTime { get; private set; }
+        public static float smoothDeltaTime { get { return deltaTime; } }
+        public static float fixedDeltaTime { get; set; } = 0.02f;
+        public static float fixedTime { get; internal set; }
+        public static float timeScale { get; set; } = 1f;
+        public static float timeSinceLevelLoad { get; internal set; }
+        public static int frameCount { get; private set; }
+        public static float realtimeSinceStartup { get { return (float)s_Clock.Elapsed.TotalSeconds; } }
+
+        internal static void BeginFrame(float dt)
+        {
+            unscaledDeltaTime = dt;
+            unscaledTime += dt;
+            deltaTime = dt * timeScale;
+            time += deltaTime;
+            timeSinceLevelLoad += deltaTime;
+            frameCount++;
+        }
+        internal static void Reset() { time = deltaTime = unscaledDeltaTime = unscaledTime = fixedTime = timeSinceLevelLoad = 0; frameCount = 0; timeScale = 1; fixedDeltaTime = 0.02f; }
+    }
+
+    public enum KeyCode
+    {
+        None = 0, Backspace = 8, Tab = 9, Clear = 12, Return = 13, Pause = 19, Escape = 27, Space = 32, Exclaim = 33,
+        DoubleQuote = 34, Hash = 35, Dollar = 36, Ampersand = 38, Quote = 39, LeftParen = 40, RightParen = 41, Asterisk = 42,
+        Plus = 43, Comma = 44, Minus = 45, Period = 46, Slash = 47,
+        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
+        Colon = 58, Semicolon = 59, Less = 60, Equals = 61, Greater = 62, Question = 63, At = 64,
+        LeftBracket = 91, Backslash = 92, RightBracket = 93, Caret = 94, Underscore = 95, BackQuote = 96,
+        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
+        Delete = 127,
+        Keypad0 = 256, Keypad1, Keypad2, Keypad3, Keypad4, Keypad5, Keypad6, Keypad7, Keypad8, Keypad9,
+        KeypadPeriod = 266, KeypadDivide, KeypadMultiply, KeypadMinus, KeypadPlus, KeypadEnter, KeypadEquals,
+        UpArrow = 273, DownArrow, RightArrow, LeftArrow, Insert, Home, End, PageUp, PageDown,
+        F1 = 282, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12, F13, F14, F15,
+        Numlock = 300, CapsLock, ScrollLock, RightShift, LeftShift, RightControl, LeftControl, RightAlt, LeftAlt,
+        Mouse0 = 323, Mouse1, Mouse2, Mouse3, Mouse4, Mouse5, Mouse6,
+    }
+
+    /// <summary>Keyboard and mouse state. The Host (or a test) presses keys with SetKey between frames; a key pressed
+    /// before a frame reads as GetKeyDown during that frame.</summary>
+    public static class Input
+    {
+        static readonly HashSet<KeyCode> s_Held = new HashSet<KeyCode>(), s_Down = new HashSet<KeyCode>(), s_Up = new HashSet<KeyCode>();
+        public static Vector3 mousePosition { get; set; }
+        public static Vector2 mouseScrollDelta { get; set; }
+
+        public static void SetKey(KeyCode key, bool down)
+        {
+            if (down && s_Held.Add(key)) s_Down.Add(key);
+            if (!down && s_Held.Remove(key)) s_Up.Add(key);
+        }
+        public static void SetMouseButton(int button, bool down) { SetKey(KeyCode.Mouse0 + button, down); }
+        internal static void EndFrame() { s_Down.Clear(); s_Up.Clear(); mouseScrollDelta = Vector2.zero; }
+        internal static void Reset() { s_Held.Clear(); EndFrame(); mousePosition = Vector3.zero; }
+
+        public static bool GetKey(KeyCode key) { return s_Held.Contains(key); }
+        public static bool GetKeyDown(KeyCode key) { return s_Down.Contains(key); }
+        public static bool GetKeyUp(KeyCode key) { return s_Up.Contains(key); }
+        public static bool GetMouseButton(int button) { return GetKey(KeyCode.Mouse0 + button); }
+        public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
+        public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
+        public static bool anyKey { get { return s_Held.Count > 0; } }
+        public static bool anyKeyDown { get { return s_Down.Count > 0; } }
+
+        public static float GetAxis(string axisName) { return GetAxisRaw(axisName); }
+        public static float GetAxisRaw(string axisName)
+        {
+            switch (axisName)
+            {
+                case "Horizontal": return Axis(KeyCode.D, KeyCode.RightArrow) - Axis(KeyCode.A, KeyCode.LeftArrow);
+                case "Vertical": return Axis(KeyCode.W, KeyCode.UpArrow) - Axis(KeyCode.S, KeyCode.DownArrow);
+                case "Mouse ScrollWheel": return mouseScrollDelta.y;
+                default: return 0f;
+            }
+        }
+        static float Axis(KeyCode a, KeyCode b) { return GetKey(a) || GetKey(b) ? 1f : 0f; }
+    }
+
+    public enum LogType { Error, Assert, Warning, Log, Exception }
+
+    public static class Debug
+    {
+        internal static readonly List<KeyValuePair<string, float>> s_Lines = new List<KeyValuePair<string, float>>();
+        public static bool isDebugBuild { get { return true; } }
+
+        public static void Log(object message) { Write(LogType.Log, message); }
+        public static void Log(object message, Object context) { Write(LogType.Log, message); }
+        public static void LogFormat(string format, params object[] args) { Write(LogType.Log, string.Format(format, args)); }
+        public static void LogWarning(object message) { Write(LogType.Warning, message); }
+        public static void LogWarning(object message, Object context) { Write(LogType.Warning, message); }
+        public static void LogWarningFormat(string format, params object[] args) { Write(LogType.Warning, string.Format(format, args)); }
+        public static void LogError(object message) { Write(LogType.Error, message); }
+        public static void LogError(object message, Object context) { Write(LogType.Error, message); }
+        public static void LogErrorFormat(string format, params object[] args) { Write(LogType.Error, string.Format(format, args)); }
+        public static void LogException(Exception exception) { Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message, exception.StackTrace ?? ""); }
+        public static void LogException(Exception exception, Object context) { LogException(exception); }
+        public static void Assert(bool condition) { if (!condition) Write(LogType.Assert, "Assertion failed"); }
+        public static void Assert(bool condition, object message) { if (!condition) Write(LogType.Assert, message); }
+
+        static void Write(LogType type, object message, string stackTrace = "")
+        {
+            string text = message == null ? "Null" : Convert.ToString(message, CultureInfo.InvariantCulture);
+            Console.WriteLine("[" + type + "] " + text);
+            Application.Report(text, stackTrace, type);
+        }
+
+        public static void DrawLine(Vector3 start, Vector3 end) { DrawLine(start, end, Color.white, 0f); }
+        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration = 0f, bool depthTest = true)
+        {
+            s_Lines.Add(new KeyValuePair<string, float>("Debug.DrawLine " + start + " -> " + end + " " + color, Time.time + duration));
+        }
+        public static void DrawRay(Vector3 start, Vector3 dir) { DrawLine(start, start + dir); }
+        public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration = 0f, bool depthTest = true) { DrawLine(start, start + dir, color, duration); }
+    }
+
+    public static class Application
+    {
+        public delegate void LogCallback(string condition, string stackTrace, LogType type);
+        static LogCallback s_Registered;
+        public static event LogCallback logMessageReceived;
+
+        public static bool isPlaying { get { return !EngineLoop.editorMode; } }
+        public static bool isEditor { get { return EngineLoop.editorMode; } }
+        public static string version { get { return "1.0"; } }
+        public static string productName { get { return "Host"; } }
+        public static int targetFrameRate { get; set; } = -1;
+        public static bool runInBackground { get; set; }
+        public static string dataPath { get { return Environment.CurrentDirectory; } }
+        public static string persistentDataPath { get { return Environment.CurrentDirectory; } }
+        public static string loadedLevelName { get { return EngineLoop.loadedLevelName; } }
+
+        public static void Quit() { EngineLoop.quitRequested = true; }
+        public static AsyncOperation LoadLevelAsync(string name) { return EngineLoop.LoadLevelAsync(name); }
+        public static void LoadLevel(string name) { EngineLoop.LoadScene(name); }
+        public static void RegisterLogCallback(LogCallback handler) { s_Registered = handler; }
+
+        static bool s_Reporting;
+        internal static void Report(string text, string stackTrace, LogType type)
+        {
+            if (s_Reporting) return;
+            s_Reporting = true;
+            try { s_Registered?.Invoke(text, stackTrace, type); logMessageReceived?.Invoke(text, stackTrace, type); }
+            finally { s_Reporting = false; }
+        }
+    }
+
+    public static class Screen
+    {
+        public static int width { get; private set; } = 1280;
+        public static int height { get; private set; } = 720;
+        public static bool fullScreen { get; set; }
+        public static float dpi { get { return 96f; } }
+        public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
+    }
+
+    public enum CursorLockMode { None, Locked, Confined }
+    public static class Cursor
+    {
+        public static bool visible { get; set; } = true;
+        public static CursorLockMode lockState { get; set; }
+    }
+
+    public static class QualitySettings
+    {
+        public static int vSyncCount { get; set; } = 1;
+        public static int maxQueuedFrames { get; set; } = 2;
+    }
+
+    /// <summary>Records what OnDrawGizmos draws, as text lines, for the Host's `gizmos` command.</summary>
+    public static class Gizmos
+    {
+        internal static readonly List<string> s_Drawn = new List<string>();
+        public static Color color { get; set; } = Color.white;
+        public static Matrix4x4 matrix { get; set; } = Matrix4x4.identity;
+
+        static void Add(string what) { s_Drawn.Add(what + " " + color); }
+        static Vector3 P(Vector3 v) { return matrix.MultiplyPoint3x4(v); }
+        public static void DrawLine(Vector3 from, Vector3 to) { Add("Line " + P(from) + " -> " + P(to)); }
+        public static void DrawRay(Vector3 from, Vector3 direction) { Add("Ray " + P(from) + " dir " + matrix.MultiplyVector(direction)); }
+        public static void DrawRay(Ray r) { DrawRay(r.origin, r.direction); }
+        public static void DrawWireCube(Vector3 center, Vector3 size) { Add("WireCube " + P(center) + " size " + size); }
+        public static void DrawCube(Vector3 center, Vector3 size) { Add("Cube " + P(center) + " size " + size); }
+        public static void DrawSphere(Vector3 center, float radius) { Add("Sphere " + P(center) + " r " + radius.ToString(CultureInfo.InvariantCulture)); }
+        public static void DrawWireSphere(Vector3 center, float radius) { Add("WireSphere " + P(center) + " r " + radius.ToString(CultureInfo.InvariantCulture)); }
+        public static void DrawIcon(Vector3 center, string name) { Add("Icon " + P(center) + " " + name); }
+    }
+}
