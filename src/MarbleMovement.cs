@@ -163,4 +163,9 @@ public class MarbleMovement : MonoBehaviour
         m_AvatarObject = m_PlayerController.m_SpawnedAvatarObject;
         return (m_AvatarObject != null);
     }
+
+    public enum ButtonId
+    {
+        START,
+    }
 }

@@ -39,7 +39,7 @@ public class StartGame_TIFSM : TIFSM
 				m_DerivedOwner.m_HudLayers.DisableLayer( m_DerivedOwner.m_StartScreen.name );
 			}
 			
-			TransitionTo( StateNames.ShowStartScreen );
+			TransitionTo( (int)StateNames.ShowStartScreen );
 		}
 	}
 	
@@ -88,21 +88,21 @@ public class StartGame_TIFSM : TIFSM
 					// check inControl
 					if ( m_Input.Action1.IsPressed || m_Input.Action2.IsPressed || m_Input.Action3.IsPressed || m_Input.Action4.IsPressed )
 					{
-						TransitionTo( StateNames.WaitToReset );
+						TransitionTo( (int)StateNames.WaitToReset );
 					}
 				}
 				else
 				{
 					if ( Input.anyKey )
 					{
-						TransitionTo( StateNames.WaitToReset );
+						TransitionTo( (int)StateNames.WaitToReset );
 					}
 				}
 			}
 			
 			if ( sinceStart > m_DerivedOwner.m_AutoProgressDelay )
 			{
-				TransitionTo( StateNames.WaitToReset );
+				TransitionTo( (int)StateNames.WaitToReset );
 			}
 		}
 		
@@ -121,7 +121,7 @@ public class StartGame_TIFSM : TIFSM
 		
 		void ResetHandler()
 		{
-			TransitionTo( StateNames.Setup );
+			TransitionTo( (int)StateNames.Setup );
 		}
 		
 	}
@@ -138,7 +138,7 @@ public class StartGame_TIFSM : TIFSM
 		
 		void ResetHandler()
 		{
-			TransitionTo( StateNames.Setup );
+			TransitionTo( (int)StateNames.Setup );
 		}
 	}
 	
@@ -156,6 +156,6 @@ public class StartGame_TIFSM : TIFSM
 			s.Init( this );
 		}
 		
-		TransitionTo( StateNames.Setup );
+		TransitionTo( (int)StateNames.Setup );
 	}
 }
