@@ -4,7 +4,7 @@
 //     KeyDown event for a key pressed this frame (Input.GetKeyDown), else a Repaint event.
 //   GUI.lastFrame: the controls drawn in the last complete frame, in drawing order, e.g.
 //     Button "Host Game" (10,10,150,35)    Label "Name:" (10,50,60,20)    TextField #1 "value" (75,50,200,20)
-//     with " color(r,g,b,a)" appended while GUI.color is not white.
+//     with " color(r,g,b,a)" appended while GUI.color is not white; a line break in a text shows as \n.
 //   GUI.QueueClick(text): the next frame's GUI.Button whose text equals it returns true (once).
 //   GUI.QueueField(n, text): the next frame's n-th GUI.TextField (in drawing order, from 1) returns that text.
 using System;
@@ -84,7 +84,7 @@ namespace UnityEngine
 
         static void Record(string control, string text, Rect r)
         {
-            string line = string.Format(CultureInfo.InvariantCulture, "{0} \"{1}\" ({2},{3},{4},{5})", control, text, r.x, r.y, r.width, r.height);
+            string line = string.Format(CultureInfo.InvariantCulture, "{0} \"{1}\" ({2},{3},{4},{5})", control, (text ?? "").Replace("\n", "\\n"), r.x, r.y, r.width, r.height);
             if (color != Color.white) line += string.Format(CultureInfo.InvariantCulture, " color({0:0.##},{1:0.##},{2:0.##},{3:0.##})", color.r, color.g, color.b, color.a);
             s_Drawn.Add(line);
         }
