@@ -16,12 +16,18 @@ public static class GUIPanels
 
     public static void Activate(string name)
     {
+        // The named panel is enabled last, so that a panel opening another one from its OnEnable has the last word.
+        MonoBehaviour opened = null;
         foreach (KeyValuePair<string, MonoBehaviour> entry in s_Panels)
         {
-            if (entry.Value != null)
-            {
-                entry.Value.enabled = entry.Key == name;
-            }
+            if (entry.Value == null)
+                continue;
+            if (entry.Key == name)
+                opened = entry.Value;
+            else
+                entry.Value.enabled = false;
         }
+        if (opened != null)
+            opened.enabled = true;
     }
 }
