@@ -334,6 +334,7 @@ namespace UnityEngine
         public const float NegativeInfinity = float.NegativeInfinity;
         // frame step used by the SmoothDamp overloads without a deltaTime; the engine's clock keeps it current
         public static float Sin(float f) => M.Sin(f);
+        public static float Tan(float f) => M.Tan(f);
         public static float Cos(float f) => M.Cos(f);
         public static float Atan(float f) => M.Atan(f);
         public static float Atan2(float y, float x) => M.Atan2(y, x);
