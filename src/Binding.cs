@@ -7,7 +7,7 @@ using System.Collections.Generic;
 /// Nicely aligns with the `Dictionary<string, List<Binding>>` and `List<Dictionary<string, List<Binding>>>` model we already use
 /// </summary>
 [Serializable]
-public class Binding
+public partial class Binding
 {
     [Newtonsoft.Json.JsonProperty(Order = 41)]
     public readonly BindingType type = BindingType.Unknown;

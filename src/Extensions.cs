@@ -55,7 +55,7 @@ public static class Extensions
         return idx;
     }
 
-    public static void AssertNotNull([NotNull] object nullable)
+    public static void AssertNotNull([NotNull] this object nullable)
     {
         if (nullable is null)
             throw new ArgumentNullException();
