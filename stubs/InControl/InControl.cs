@@ -1,8 +1,9 @@
 // Stand-in for the InControl input device library, plain code written for this project (src/InControl holds InputControlSource, InputDeviceManager, Logger).
 // The keyboard is the only device. FPSProfile: W/S = LeftStickY +1/-1, D/A = LeftStickX +1/-1, E = Action1, Q = Action2,
 // F = Action3, R = Action4, Return = Start (Space stays free for GameLifetime's reset). InputDevice.Buttons lists
-// Action1, Action2, Action3, Action4, Start: START is index 4. Controls read UnityEngine.Input when asked, so they are
-// current in every phase of a frame and InputManager.Update has nothing to sample; every device reads the keyboard.
+// Start, Action1, Action2, Action3, Action4: Start is index 0, as src's MarbleMovement.ButtonId.START. Controls read
+// UnityEngine.Input when asked, so they are current in every phase of a frame and InputManager.Update has nothing to
+// sample; every device reads the keyboard.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -70,7 +71,7 @@ namespace InControl
             Action2 = new InputControl(profile.Action2);
             Action3 = new InputControl(profile.Action3);
             Action4 = new InputControl(profile.Action4);
-            Buttons = new[] { Action1, Action2, Action3, Action4, new InputControl(profile.Start) };
+            Buttons = new[] { new InputControl(profile.Start), Action1, Action2, Action3, Action4 };
         }
     }
 
