@@ -1,0 +1,13 @@
+// Stand-in for Unity's UnityEngine.EventSystems: pointer handler interfaces, their event data, UIBehaviour.
+namespace UnityEngine.EventSystems
+{
+    public abstract class UIBehaviour : MonoBehaviour
+    {
+        public virtual bool IsActive() { return isActiveAndEnabled; }
+    }
+
+    public class PointerEventData { }
+
+    public interface IPointerEnterHandler { void OnPointerEnter(PointerEventData eventData); }
+    public interface IPointerExitHandler { void OnPointerExit(PointerEventData eventData); }
+}
