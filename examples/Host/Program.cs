@@ -68,7 +68,7 @@ static class Program
             case "click": GUI.QueueClick(rest); Frames(1); break;
             case "field": GUI.QueueField(int.Parse(w[1]), Tail(2)); Frames(1); break;
             case "press": Component<Button>(w[1]).Press(); break;
-            case "toggle": { Toggle t = Component<Toggle>(w[1]); t.isOn = !t.isOn; break; }
+            case "toggle": Component<Toggle>(w[1]).Press(); break;
             case "select": Component<TMP_Dropdown>(w[1]).value = int.Parse(w[2]); break;
             case "type": Component<TMP_InputField>(w[1]).SubmitText(Tail(2)); break;
             case "hover": foreach (var h in Find(w[1]).GetComponents<IPointerEnterHandler>()) h.OnPointerEnter(new PointerEventData(null)); break;

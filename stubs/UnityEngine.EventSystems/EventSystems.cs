@@ -6,7 +6,12 @@ namespace UnityEngine.EventSystems
         public virtual bool IsActive() { return isActiveAndEnabled; }
     }
 
-    public class PointerEventData { }
+    public class EventSystem : UIBehaviour { }
+
+    public class PointerEventData
+    {
+        public PointerEventData(EventSystem eventSystem) { }
+    }
 
     public interface IPointerEnterHandler { void OnPointerEnter(PointerEventData eventData); }
     public interface IPointerExitHandler { void OnPointerExit(PointerEventData eventData); }
