@@ -37,6 +37,7 @@ namespace PellaRen {
         }
 
         void InternalCallback(System.IAsyncResult ar) {
+            try {
             IPEndPoint endpoint = null;
             // EndReceive sets the endpoint to the sender's address and port, and this is stored
             // with the bytes.
@@ -45,6 +46,9 @@ namespace PellaRen {
 
             // Start off the next async packet listen
             m_UdpClient.BeginReceive(m_RecieveCallback, this);
+            } catch (System.Exception) when (m_RecieveCallback == null) {
+                // Shutdown closed the socket under the pending receive: listening ends here.
+            }
         }
 
         void RecordPacket(IPEndPoint endpoint, byte[] bytes) {

@@ -107,7 +107,7 @@ public class LauncherTests
         go.SetActive(false);
         var discovery = go.AddComponent<PellaRenHostDiscovery>();
         discovery.m_BroadcastListenPort = port;
-        discovery.m_DiscoveryKeepalive = 1f;
+        discovery.m_DiscoveryKeepalive = 3f;
         go.SetActive(true);
         var sender = new PellaRen.TIUdpSend();
         sender.Init(IPAddress.Loopback.ToString(), port);
@@ -127,12 +127,12 @@ public class LauncherTests
             Assert.Equal("first", Assert.Single(discovery.GetHostList()).data.gameName);
 
             send(host("refreshed"));
-            Assert.True(RunUntil(() => discovery.GetHostList()[0].data.gameName == "refreshed"));
+            Assert.True(RunUntil(() => discovery.GetHostList().Exists(h => h.data.gameName == "refreshed")));
             Assert.Single(discovery.GetHostList());
 
-            World.Run(0.8f); // refreshed half a second ago: still listed
+            World.Run(2.8f); // refreshed less than the keepalive ago: still listed
             Assert.Single(discovery.GetHostList());
-            World.Run(0.4f);
+            World.Run(0.3f);
             Assert.Empty(discovery.GetHostList());
         }
         finally { sender.Shutdown(); }
