@@ -329,12 +329,11 @@ namespace UnityEngine
         public Transform FindChild(string n) { return Find(n); }
         public bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t.m_Parent) if (t == p) return true; return false; }
         public void DetachChildren() { foreach (Transform c in m_Children.ToList()) c.SetParent(null); }
-        public int GetSiblingIndex() { return EngineLoop.Siblings(this).IndexOf(this); }
+        public int GetSiblingIndex() { return m_Parent != null ? m_Parent.m_Children.IndexOf(this) : EngineLoop.s_Roots.IndexOf(gameObject); }
         public void SetSiblingIndex(int index)
         {
-            List<Transform> list = EngineLoop.Siblings(this);
-            list.Remove(this);
-            list.Insert(Math.Max(0, Math.Min(index, list.Count)), this);
+            if (m_Parent != null) { m_Parent.m_Children.Remove(this); m_Parent.m_Children.Insert(Math.Max(0, Math.Min(index, m_Parent.m_Children.Count)), this); }
+            else { EngineLoop.s_Roots.Remove(gameObject); EngineLoop.s_Roots.Insert(Math.Max(0, Math.Min(index, EngineLoop.s_Roots.Count)), gameObject); }
         }
         public void SetAsFirstSibling() { SetSiblingIndex(0); }
         public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }

@@ -11,7 +11,7 @@ namespace UnityEngine
 {
     public static class EngineLoop
     {
-        static readonly List<GameObject> s_Roots = new List<GameObject>();
+        internal static readonly List<GameObject> s_Roots = new List<GameObject>();
         static readonly List<Coroutine> s_Coroutines = new List<Coroutine>();
         static readonly List<Invocation> s_Invokes = new List<Invocation>();
         static readonly List<KeyValuePair<Object, float>> s_Destroys = new List<KeyValuePair<Object, float>>();
@@ -185,7 +185,6 @@ namespace UnityEngine
         // ---- registry and activation ----
         internal static void Register(GameObject go) { if (!s_Roots.Contains(go)) s_Roots.Add(go); }
         internal static bool IsInScene(GameObject go) { return s_Roots.Contains(go); }
-        internal static List<Transform> Siblings(Transform t) { return t.m_Parent != null ? t.m_Parent.m_Children : null; }
 
         internal static void Reparent(Transform t, Transform parent)
         {
