@@ -17,12 +17,14 @@ namespace NetworkingShim
         private const Int32 DEFAULT_PLAYER_INDEX = 0;
         private static NetworkViewID m_defaultNetworkViewID;
 
+        [field: SerializeField]
         public Component observed
         {
             get;
             set;
         }
 
+        [field: SerializeField]
         public NetworkStateSynchronization stateSynchronization
         {
             get;
