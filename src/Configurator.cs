@@ -479,6 +479,7 @@ public class Configurator : MonoBehaviour
     
     private void OnBindingsLoaded()
     {
+        _bindings ??= new OpenXrBindings { application = _actions.application, config = { scale = 1f } };
         PopulateActionSetDropdown();
 
         OnActionSetChanged(0);
@@ -561,7 +562,7 @@ public class Configurator : MonoBehaviour
             Debug.LogWarning($"Binding tiles can't be shown - `{nameof(endpointTilesScrollView)}` is null");
         else
         {
-            _endpointTilesContent = endpointTilesScrollView.GetComponentInChildren<VerticalLayoutGroup>();
+            _endpointTilesContent = endpointTilesScrollView.GetComponentInChildren<VerticalLayoutGroup>(true);
             _endpointTilesScrollRectTransform = _endpointTilesContent.GetComponent<RectTransform>();
         }
 

@@ -120,7 +120,7 @@ public class JsonIO
                 continue;
             }
 
-            if (foundActions == null || (foundActions.application.version >= candidate.application.version))
+            if (foundActions == null || (foundActions.application.version <= candidate.application.version))
             {
                 foundActions = candidate;
             }
@@ -136,7 +136,7 @@ public class JsonIO
                 continue;
             }
 
-            if (foundActions == null || (foundActions.application.version >= candidate.application.version))
+            if (foundBindings == null || (foundBindings.application.version <= candidate.application.version))
             {
                 foundBindings = candidate;
             }

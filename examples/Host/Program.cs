@@ -103,7 +103,7 @@ static class Program
             case "add": Find(w[1]).AddComponent(FindType(w[2])); break;
             case "set": Set(Find(w[1]), w[2], Tail(3)); break;
             case "clip": Component<Animation>(w[1]).AddClip(new AnimationClip { name = w[2], length = float.Parse(w[3], Inv) }, w[2]); break;
-            case "show": Show(Find(w[1])); break;
+            case "show": Show(Find(rest)); break;
             case "list": foreach (GameObject root in EngineLoop.Roots) List(root, ""); break;
             case "screen": foreach (string control in GUI.lastFrame) Console.WriteLine(control); break;
             case "gizmos": foreach (string drawn in EngineLoop.DrawGizmos()) Console.WriteLine(drawn); break;

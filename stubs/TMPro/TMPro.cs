@@ -19,6 +19,7 @@ namespace TMPro
         {
             public string text { get; set; }
             public OptionData(string text) { this.text = text; }
+            public override string ToString() { return text; }
         }
 
         public class DropdownEvent : UnityEvent<int> { }
