@@ -83,6 +83,7 @@ public class BindingConfigPanel : MonoBehaviour
         _usedBindingEntries.Push(item);
         item.transform.SetSiblingIndex(insertPosition);
         item.gameObject.SetActive(true);
+        item.SetEndpointTarget(_endpointTarget);
         item.SetBinding(binding, false);
         item.SetEndpointTarget(_endpointTarget);
     }

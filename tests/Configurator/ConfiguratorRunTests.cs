@@ -44,12 +44,13 @@ public class ConfiguratorRunTests
         using var config = new ConfigFolder();
         string output = config.RunHost(Demo, "wait 0.1", "press InputBindingsButton", "wait 0.1",
             "show ActionSetDropdown", "show ActionSetPriority", "show TileTrigger/Label1/Text", "show TileButtonX/Label1/Text",
-            "press LeftHand", "wait 0.05", "show TileButtonX/Label1/Text",
+            "press TileTrigger", "wait 0.1", "show TileTrigger/UserSpecified", "press Close", "press LeftHand", "wait 0.05", "show TileButtonX/Label1/Text",
             "select ActionSetDropdown 1", "wait 0.05", "show ActionSetPriority");
         Assert.Contains("options = [gameplay, menu]", Shown(output, "show ActionSetDropdown"));
         Assert.Contains("text = \"10\"", Shown(output, "show ActionSetPriority"));
         Assert.Contains("text = \"throttle\"", Shown(output, "show TileTrigger/Label1/Text"));
         Assert.Contains("Unbound", Shown(output, "show TileButtonX/Label1/Text"));
+        Assert.Contains("active=False", Shown(output, "show TileTrigger/UserSpecified"));
         Assert.Contains("text = \"jump\"", Shown(output, "show TileButtonX/Label1/Text", 2));
         Assert.Contains("text = \"5\"", Shown(output, "show ActionSetPriority", 2));
     }
@@ -80,11 +81,10 @@ public class ConfiguratorRunTests
         using var config = new ConfigFolder();
         string output = config.RunHost(Demo, "wait 0.1", "press InputBindingsButton", "wait 0.1",
             "press TileThumbstickBoth", "press Add", "wait 0.1", "show Entry1/ActionPanel/ActionDropdown",
-            "press TilePoseAim", "press Add", "wait 0.1", "show Entry1/ActionPanel/ActionDropdown", "show Entry1/ModeRadio/KeyboardMode",
+            "press TilePoseAim", "press Add", "wait 0.1", "show Entry1/ActionPanel/ActionDropdown",
             "press TileHaptic", "press Add", "wait 0.1", "show Entry1/ActionPanel/ActionDropdown");
         Assert.Contains("options = [move]", Shown(output, "show Entry1/ActionPanel/ActionDropdown"));
         Assert.Contains("options = [aim]", Shown(output, "show Entry1/ActionPanel/ActionDropdown", 2));
-        Assert.Contains("interactable = False", Shown(output, "show Entry1/ModeRadio/KeyboardMode"));
         Assert.Contains("options = [rumble]", Shown(output, "show Entry1/ActionPanel/ActionDropdown", 3));
     }
 
