@@ -110,7 +110,7 @@ public class EndGame_TIFSM : TIFSM
             if (this.m_Owner.tag == "Player1") { tag = "Player1"; }
             else { tag = "Player2"; }
 
-            PlayerController pc = null;
+            PlayerController pc = PlayerController.Fetch(m_DerivedOwner.gameObject);
 
             string nameText = "";
             string scoreText = "";

@@ -15,7 +15,7 @@ public class PlatformFollow : MonoBehaviour
             return;
         }
 
-        GetComponent<Rigidbody>().MovePosition(transform.position + (m_Platform.positionDelta * Time.fixedDeltaTime));
+        GetComponent<Rigidbody>().MovePosition(transform.position + m_Platform.positionDelta);
     }
 
     public void Follow(MovingPlatform p)

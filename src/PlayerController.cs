@@ -101,6 +101,8 @@ public class PlayerController : MonoBehaviour
             Spawn();
         }
 
+        if (m_SpawnedAvatarObject != null && !m_Finished) { m_Time += Time.deltaTime; }
+
         if (m_PlayerIndex.m_Index < InControl.InputManager.Devices.Count)
         {
             InControl.InputDevice input = InControl.InputManager.Devices[m_PlayerIndex.m_Index];
@@ -152,6 +154,7 @@ public class PlayerController : MonoBehaviour
         // Set player index
         PlayerIndexer pi = spawnedObject.GetComponent<PlayerIndexer>();
         pi.m_Index = localUserData.m_PlayerIndex.m_Index;
+        if (spawnedObject.TryGetComponent(out CoinPouch pouch)) { pouch.m_CoinPenalty = localUserData.m_TriggerCoinPenalty; }
 
         // Setup network ids
         if (spawnedObject.TryGetComponent(out NetworkView nv))
@@ -264,5 +267,6 @@ public class PlayerController : MonoBehaviour
 
     public void ResetGame()
     {
+        foreach (var tifsm in GetComponents<TIFSM>()) { tifsm.ProcessMessage("ResetGame"); }
     }
 }

@@ -11,7 +11,7 @@ public class SetMaterialForward : MonoBehaviour
     /// <summary>
     /// Make sure we know our forward property
     /// </summary>
-    void Init()
+    void Start()
     {
         // can we find a player component on our self?
         PlayerController player = PlayerController.Fetch( gameObject );

@@ -5,5 +5,6 @@ static class Scenes
 {
     public static void Register()
     {
+        EngineLoop.RegisterScene("level", LevelScene.Build);
     }
 }

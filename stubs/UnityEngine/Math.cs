@@ -482,7 +482,7 @@ namespace UnityEngine
 
     public class AnimationCurve
     {
-        readonly List<Keyframe> m_Keys = new List<Keyframe>();
+        List<Keyframe> m_Keys = new List<Keyframe>();
         public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
         public Keyframe[] keys { get => m_Keys.ToArray(); set { m_Keys.Clear(); if (value != null) m_Keys.AddRange(value); m_Keys.Sort((p, q) => p.time.CompareTo(q.time)); } }
         public int length => m_Keys.Count;
