@@ -166,6 +166,6 @@ public class MarbleMovement : MonoBehaviour
 
     public enum ButtonId
     {
-        START = 4,
+        START,
     }
 }
