@@ -163,7 +163,7 @@ public class LevelModule : MonoBehaviour
 		Vector2[] uvs = new Vector2[ vertCount ];
 		Vector3[] normals = new Vector3[ vertCount ];
 		Vector4[] tangents = new Vector4[ vertCount ];
-		int[] triangles = new int[ triCount * 6 ];
+		int[] triangles = new int[ triCount * 3 ];
 		
 		int index = 0;
 		

@@ -1,0 +1,75 @@
+using InControl;
+using UnityEngine;
+using UnityEngine.AI;
+using Xunit;
+
+// G12-G14: input devices, the editor's level module, nav requests.
+[Collection("World")]
+public class ToolsTests
+{
+    [Fact]
+    public void InControlManagerAttachesTheKeyboardWhoseStartIsReturn()
+    {
+        World.Fresh();
+        new GameObject("Input").AddComponent<InControlManager>();
+        World.Run(0.1f);
+        Assert.Single(InputManager.Devices);
+        Input.SetKey(KeyCode.Return, true);
+        Assert.True(InputManager.Devices[0].Buttons[(int)MarbleMovement.ButtonId.START].IsPressed);
+    }
+
+    [Fact]
+    public void LevelModuleBuildsItsGridMeshInTheEditorWhenItsDimensionsChange()
+    {
+        World.Fresh();
+        EngineLoop.editorMode = true;
+        try
+        {
+            var module = new GameObject("Module").AddComponent<LevelModule>();
+            World.Run(0.05f);
+            Assert.Empty(module.m_Mesh.vertices);
+            module.m_Dimensions = new Vector2(3, 2.5f);
+            World.Run(0.05f);
+            Assert.Equal(4 * 4, module.m_Mesh.vertices.Length);        // 3 x ceil(2.5) cells
+            Assert.Equal(3 * 3 * 2 * 3, module.m_Mesh.triangles.Length); // two triangles a cell
+            Assert.Equal(new Vector3(3, 0, 2.5f), module.m_Mesh.vertices[15]);
+            module.m_Angle = 90;
+            World.Run(0.05f);
+            Assert.Equal(-2.5f, module.m_Mesh.vertices[15].y, 4);  // turned a quarter about x
+            Assert.Same(module.m_Mesh, module.GetComponent<MeshCollider>().sharedMesh);
+        }
+        finally { EngineLoop.editorMode = false; }
+    }
+
+    [Fact]
+    public void NavRequestGoesPendingThenCompleteAndTheAgentFollowsItsPath()
+    {
+        World.Fresh();
+        var agent = new GameObject("Agent").AddComponent<NavMeshAgent>();
+        var handler = agent.gameObject.AddComponent<NavMeshPathHandler>();
+        World.Run(0.05f);
+        handler.SetNavTarget(new Vector3(3, 0, 0));
+        EngineLoop.Frame(World.Step);
+        Assert.Equal(PathingStatus.Pending, handler.m_PathRequest.Status());
+        EngineLoop.Frame(World.Step);
+        Assert.Equal(PathingStatus.Complete, handler.m_PathRequest.Status());
+        EngineLoop.Frame(World.Step);
+        Assert.Equal(PathingStatus.None, handler.m_PathRequest.Status());
+        World.Run(1f);
+        Assert.Equal(new Vector3(3, 0, 0), agent.transform.position);
+    }
+
+    [Fact]
+    public void ClearedNavRequestIsDroppedUnprocessed()
+    {
+        World.Fresh();
+        var agent = new GameObject("Agent").AddComponent<NavMeshAgent>();
+        var handler = agent.gameObject.AddComponent<NavMeshPathHandler>();
+        handler.SetNavTarget(new Vector3(3, 0, 0));
+        EngineLoop.Frame(World.Step);
+        handler.ClearTarget();
+        World.Run(1f);
+        Assert.Equal(PathingStatus.None, handler.m_PathRequest.Status());
+        Assert.Equal(Vector3.zero, agent.transform.position);
+    }
+}
