@@ -6,5 +6,6 @@ static class Scenes
     public static void Register()
     {
         EngineLoop.RegisterScene("configurator", ConfiguratorScene.Build);
+        EngineLoop.RegisterScene("level", LevelScene.Build);
     }
 }
