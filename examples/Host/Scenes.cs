@@ -6,5 +6,7 @@ static class Scenes
     public static void Register()
     {
         EngineLoop.RegisterScene("launcher", LauncherScene.Build);
+        EngineLoop.RegisterScene("configurator", ConfiguratorScene.Build);
+        EngineLoop.RegisterScene("level", LevelScene.Build);
     }
 }
