@@ -114,7 +114,7 @@ public static class LevelScene
         Add<AudioSource>(marble);
         Add<CoinPouch>(marble, p => { p.m_CoinPrefab = coinDrop; p.m_CoinPenaltySound = new AudioClip { name = "CoinPenalty", length = 0.5f }; });
         Add<PlatformFollow>(marble);
-        Add<NetworkView>(marble);
+        Add<NetworkView>(marble, v => { v.observed = marble.GetComponent<Rigidbody>(); v.stateSynchronization = NetworkStateSynchronization.Unreliable; });
         Add<SetMaterialForward>(marble);
         Add<SetMeshTexture>(marble);
         Add<FetchGlobalCubemap>(marble);
@@ -126,7 +126,7 @@ public static class LevelScene
         Body(proxy, false);
         Add<SphereCollider>(proxy);
         Add<PlayerIndexer>(proxy);
-        Add<NetworkView>(proxy);
+        Add<NetworkView>(proxy, v => { v.observed = proxy.GetComponent<Rigidbody>(); v.stateSynchronization = NetworkStateSynchronization.Unreliable; });
         GameObject remote = Prefab("PlayerControllerRemote");
         Add<PlayerControllerRemote>(remote, r => r.m_RemoteProxyPrefab = proxy);
         Add<NetworkView>(remote);
