@@ -407,6 +407,20 @@ namespace UnityEngine
 
         static readonly Assembly s_Engine = typeof(Object).Assembly;
 
+        /// <summary>A new script's serialized strings, arrays and lists start empty rather than null, as the inspector gives them.</summary>
+        internal static void FillSerialized(object o)
+        {
+            for (Type t = o.GetType(); t != null && t.Assembly != s_Engine; t = t.BaseType)
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (f.IsNotSerialized || f.IsInitOnly || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false)) || f.GetValue(o) != null) continue;
+                    Type ft = f.FieldType;
+                    if (ft == typeof(string)) f.SetValue(o, "");
+                    else if (ft.IsArray) f.SetValue(o, Array.CreateInstance(ft.GetElementType(), 0));
+                    else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(o, Activator.CreateInstance(ft));
+                }
+        }
+
         static void CopyFields(object from, object to, Dictionary<object, object> map, int depth = 0)
         {
             for (Type t = from.GetType(); t != null && t != typeof(Component) && t != typeof(object); t = t.BaseType)
