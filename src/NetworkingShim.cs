@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -163,8 +162,7 @@ namespace NetworkingShim
 
             void Update()
             {
-                Action action;
-                while (s_Queue.TryDequeue(out action))
+                while (s_Queue.TryDequeue(out Action action))
                 {
                     try { action(); } catch (Exception e) { Debug.LogException(e); }
                 }
@@ -223,7 +221,7 @@ namespace NetworkingShim
         public static void Disconnect(Int32 timeout)
         {
             if (isServer || isClient) { Queue(() => Broadcast("OnDisconnectedFromServer", NetworkDisconnection.Disconnected)); }
-            if (isServer) { s_Listener.Stop(); }
+            s_Listener?.Stop();
             s_Clients.Keys.ToList().ForEach(c => c.Close());
             s_Clients.Clear();
             s_Buffered.Clear();
@@ -459,7 +457,7 @@ namespace NetworkingShim
                     try
                     {
                         object[] values = method.GetParameters().Select((parameter, i) => i < call.m_Args.Length
-                            ? Convert.ChangeType(call.m_Args[i], parameter.ParameterType, CultureInfo.InvariantCulture) : new NetworkMessageInfo(call.m_Time, call.m_Sender, view)).ToArray();
+                            ? Convert.ChangeType(call.m_Args[i], parameter.ParameterType) : new NetworkMessageInfo(call.m_Time, call.m_Sender, view)).ToArray();
                         if (values.Length < call.m_Args.Length) { throw new ArgumentException("RPC " + call.m_Name + " was sent too many arguments"); }
                         method.Invoke(behaviour, values);
                     }
