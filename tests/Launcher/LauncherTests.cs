@@ -85,6 +85,31 @@ public class LauncherTests
     }
 
     [Fact]
+    public void AClientThatTriesToStartAServerStaysOutOfTheLobby()
+    {
+        World.Fresh();
+        WithLaunchConfig("", () =>
+        {
+            GameObject go = Launcher();
+            var lobby = go.AddComponent<GUI_GameLobby>();
+            lobby.enabled = false;
+            go.SetActive(true);
+            World.Run(World.Step);
+            GUI.QueueClick("Host Game");
+            World.Run(World.Step);
+            Network.isClient = true;
+            try
+            {
+                GUI.QueueClick("Start Server");
+                World.Run(World.Step);
+                Assert.False(lobby.enabled || Network.isServer);
+                Assert.True(go.GetComponent<GUI_HostOrJoin>().enabled);
+            }
+            finally { Network.isClient = false; }
+        });
+    }
+
+    [Fact]
     public void AConfiguredChoiceOpenedFromHostOrJoinsOnEnableStaysOpen()
     {
         World.Fresh();
