@@ -24,7 +24,6 @@ namespace UnityEngine
 
         public static bool editorMode;
         public static bool quitRequested;
-        public static string loadedLevelName = "";
 
         class Invocation { public MonoBehaviour target; public string method; public float time, repeat; }
 
@@ -45,7 +44,6 @@ namespace UnityEngine
         public static void LoadScene(string name)
         {
             foreach (GameObject g in s_Roots.ToList()) if (!g.m_DontDestroyOnLoad) DestroyNow(g);
-            loadedLevelName = name;
             Time.timeSinceLevelLoad = 0;
             s_Scenes[name]();
         }
@@ -317,7 +315,6 @@ namespace UnityEngine
                 if (waitPhase != phase) continue;
                 if (w is WaitForSeconds && Time.time < co.m_ResumeTime) continue;
                 if (w is Coroutine inner && !inner.m_Done) continue;
-                if (w is CustomYieldInstruction custom && custom.keepWaiting) continue;
                 if (w is AsyncOperation op && !op.isDone) continue;
                 Step(co);
             }
@@ -488,18 +485,10 @@ namespace UnityEngine
     public sealed class WaitForSeconds : YieldInstruction { internal float m_Seconds; public WaitForSeconds(float seconds) { m_Seconds = seconds; } }
     public sealed class WaitForEndOfFrame : YieldInstruction { }
     public sealed class WaitForFixedUpdate : YieldInstruction { }
-    public abstract class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-        public object Current { get { return null; } }
-        public bool MoveNext() { return keepWaiting; }
-        public void Reset() { }
-    }
     public class AsyncOperation : YieldInstruction
     {
         internal bool m_Done;
         public bool isDone { get { return m_Done; } }
         public float progress { get { return m_Done ? 1f : 0.9f; } }
-        public bool allowSceneActivation { get; set; } = true;
     }
 }

@@ -2,7 +2,6 @@
 // KeyCode, Debug (prints `[Log] text` etc.), Application, Screen, Cursor, QualitySettings and Gizmos (records text).
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Globalization;
 using System.Linq;
 
@@ -10,29 +9,23 @@ namespace UnityEngine
 {
     public static class Time
     {
-        static readonly Stopwatch s_Clock = Stopwatch.StartNew();
         public static float time { get; private set; }
         public static float deltaTime { get; internal set; }
         public static float unscaledDeltaTime { get; private set; }
-        public static float unscaledTime { get; private set; }
-        public static float smoothDeltaTime { get { return deltaTime; } }
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float fixedTime { get; internal set; }
-        public static float timeScale { get; set; } = 1f;
         public static float timeSinceLevelLoad { get; internal set; }
         public static int frameCount { get; private set; }
-        public static float realtimeSinceStartup { get { return (float)s_Clock.Elapsed.TotalSeconds; } }
 
         internal static void BeginFrame(float dt)
         {
             unscaledDeltaTime = dt;
-            unscaledTime += dt;
-            deltaTime = dt * timeScale;
+            deltaTime = dt;
             time += deltaTime;
             timeSinceLevelLoad += deltaTime;
             frameCount++;
         }
-        internal static void Reset() { time = deltaTime = unscaledDeltaTime = unscaledTime = fixedTime = timeSinceLevelLoad = 0; frameCount = 0; timeScale = 1; fixedDeltaTime = 0.02f; }
+        internal static void Reset() { time = deltaTime = unscaledDeltaTime = fixedTime = timeSinceLevelLoad = 0; frameCount = 0; fixedDeltaTime = 0.02f; }
     }
 
     public enum KeyCode
@@ -75,18 +68,14 @@ namespace UnityEngine
         public static bool GetKeyUp(KeyCode key) { return s_Up.Contains(key); }
         public static bool GetMouseButton(int button) { return GetKey(KeyCode.Mouse0 + button); }
         public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
-        public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
         public static bool anyKey { get { return s_Held.Count > 0; } }
-        public static bool anyKeyDown { get { return s_Down.Count > 0; } }
 
-        public static float GetAxis(string axisName) { return GetAxisRaw(axisName); }
-        public static float GetAxisRaw(string axisName)
+        public static float GetAxis(string axisName)
         {
             switch (axisName)
             {
                 case "Horizontal": return Axis(KeyCode.D, KeyCode.RightArrow) - Axis(KeyCode.A, KeyCode.LeftArrow);
                 case "Vertical": return Axis(KeyCode.W, KeyCode.UpArrow) - Axis(KeyCode.S, KeyCode.DownArrow);
-                case "Mouse ScrollWheel": return mouseScrollDelta.y;
                 default: return 0f;
             }
         }
@@ -98,17 +87,13 @@ namespace UnityEngine
     public static class Debug
     {
         internal static readonly List<KeyValuePair<string, float>> s_Lines = new List<KeyValuePair<string, float>>();
-        public static bool isDebugBuild { get { return true; } }
 
         public static void Log(object message) { Write(LogType.Log, message); }
         public static void Log(object message, Object context) { Write(LogType.Log, message); }
-        public static void LogFormat(string format, params object[] args) { Write(LogType.Log, string.Format(format, args)); }
         public static void LogWarning(object message) { Write(LogType.Warning, message); }
         public static void LogWarning(object message, Object context) { Write(LogType.Warning, message); }
-        public static void LogWarningFormat(string format, params object[] args) { Write(LogType.Warning, string.Format(format, args)); }
         public static void LogError(object message) { Write(LogType.Error, message); }
         public static void LogError(object message, Object context) { Write(LogType.Error, message); }
-        public static void LogErrorFormat(string format, params object[] args) { Write(LogType.Error, string.Format(format, args)); }
         public static void LogException(Exception exception) { Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message, exception.StackTrace ?? ""); }
         public static void LogException(Exception exception, Object context) { LogException(exception); }
         public static void Assert(bool condition) { if (!condition) Write(LogType.Assert, "Assertion failed"); }
@@ -139,16 +124,11 @@ namespace UnityEngine
         public static bool isPlaying { get { return !EngineLoop.editorMode; } }
         public static bool isEditor { get { return EngineLoop.editorMode; } }
         public static string version { get { return "1.0"; } }
-        public static string productName { get { return "Host"; } }
         public static int targetFrameRate { get; set; } = -1;
         public static bool runInBackground { get; set; }
-        public static string dataPath { get { return Environment.CurrentDirectory; } }
-        public static string persistentDataPath { get { return Environment.CurrentDirectory; } }
-        public static string loadedLevelName { get { return EngineLoop.loadedLevelName; } }
 
         public static void Quit() { EngineLoop.quitRequested = true; }
         public static AsyncOperation LoadLevelAsync(string name) { return EngineLoop.LoadLevelAsync(name); }
-        public static void LoadLevel(string name) { EngineLoop.LoadScene(name); }
         public static void RegisterLogCallback(LogCallback handler) { s_Registered = handler; }
 
         static bool s_Reporting;
@@ -166,15 +146,12 @@ namespace UnityEngine
         public static int width { get; private set; } = 1280;
         public static int height { get; private set; } = 720;
         public static bool fullScreen { get; set; }
-        public static float dpi { get { return 96f; } }
         public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
     }
 
-    public enum CursorLockMode { None, Locked, Confined }
     public static class Cursor
     {
         public static bool visible { get; set; } = true;
-        public static CursorLockMode lockState { get; set; }
     }
 
     public static class QualitySettings
@@ -196,9 +173,6 @@ namespace UnityEngine
         public static void DrawRay(Vector3 from, Vector3 direction) { Add("Ray " + P(from) + " dir " + matrix.MultiplyVector(direction)); }
         public static void DrawRay(Ray r) { DrawRay(r.origin, r.direction); }
         public static void DrawWireCube(Vector3 center, Vector3 size) { Add("WireCube " + P(center) + " size " + size); }
-        public static void DrawCube(Vector3 center, Vector3 size) { Add("Cube " + P(center) + " size " + size); }
         public static void DrawSphere(Vector3 center, float radius) { Add("Sphere " + P(center) + " r " + radius.ToString(CultureInfo.InvariantCulture)); }
-        public static void DrawWireSphere(Vector3 center, float radius) { Add("WireSphere " + P(center) + " r " + radius.ToString(CultureInfo.InvariantCulture)); }
-        public static void DrawIcon(Vector3 center, string name) { Add("Icon " + P(center) + " " + name); }
     }
 }
