@@ -15,8 +15,6 @@ namespace UnityEngine.Events
         List<TAction> Calls { get { return m_Calls ??= new List<TAction>(); } }
 
         public void AddListener(TAction call) { Calls.Add(call); }
-        public void RemoveListener(TAction call) { Calls.RemoveAll(c => c.Equals(call)); }
-        public void RemoveAllListeners() { Calls.Clear(); }
         // The listeners as they are when Invoke starts: ones added or removed meanwhile count from the next Invoke.
         protected TAction[] Listeners() { return Calls.ToArray(); }
     }
