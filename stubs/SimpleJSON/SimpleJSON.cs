@@ -7,13 +7,11 @@ using Newtonsoft.Json.Linq;
 
 namespace SimpleJSON
 {
-    // A plain JSONNode is the empty value that a missing key or index reads as: "" / 0 / false, Count 0.
+    // A plain JSONNode is the empty value that a missing key or index reads as: "" / 0 / false.
     public class JSONNode
     {
         public virtual JSONNode this[string key] { get { return new JSONNode(); } }
-        public virtual JSONNode this[int index] { get { return new JSONNode(); } }
         public virtual string Value { get { return ""; } }
-        public virtual int Count { get { return 0; } }
 
         // A missing value reads as an empty array; a present value that is no array reads as null.
         public virtual JSONArray AsArray { get { return new JSONArray(); } }
@@ -90,7 +88,6 @@ namespace SimpleJSON
         readonly OrderedDictionary<string, JSONNode> m_Items = new OrderedDictionary<string, JSONNode>();
 
         public override JSONNode this[string key] { get { JSONNode node; return m_Items.TryGetValue(key, out node) ? node : new JSONNode(); } }
-        public override int Count { get { return m_Items.Count; } }
         public override JSONArray AsArray { get { return null; } }
 
         /// <summary>Adds the key, or replaces its value when it is already there.</summary>
@@ -108,8 +105,8 @@ namespace SimpleJSON
     {
         readonly List<JSONNode> m_Items = new List<JSONNode>();
 
-        public override JSONNode this[int index] { get { return index >= 0 && index < m_Items.Count ? m_Items[index] : new JSONNode(); } }
-        public override int Count { get { return m_Items.Count; } }
+        public JSONNode this[int index] { get { return index >= 0 && index < m_Items.Count ? m_Items[index] : new JSONNode(); } }
+        public int Count { get { return m_Items.Count; } }
         public override JSONArray AsArray { get { return this; } }
 
         public void Add(JSONNode item) { m_Items.Add(item); }

@@ -3,9 +3,9 @@ using UnityEngine;
 
 namespace TiltFive
 {
-    public enum ControllerIndex { Right, Left }
+    public enum ControllerIndex { Right }
 
-    public enum PlayerIndex { None, One, Two, Three, Four }
+    public enum PlayerIndex { One }
 
     [System.Serializable]
     public class GlassesSettings

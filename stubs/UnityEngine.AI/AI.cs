@@ -1,7 +1,7 @@
 // Stand-in for UnityEngine.AI (NavMesh, NavMeshPath, NavMeshAgent), plain code written for this project: no baked mesh, every path is a straight line.
 namespace UnityEngine.AI
 {
-    public enum NavMeshPathStatus { PathComplete, PathPartial, PathInvalid }
+    public enum NavMeshPathStatus { PathComplete, PathInvalid }
 
     public class NavMeshPath
     {

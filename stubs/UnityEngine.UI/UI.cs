@@ -73,7 +73,7 @@ namespace UnityEngine.UI
 
     public class ScrollRect : UIBehaviour
     {
-        public enum MovementType { Unrestricted, Elastic, Clamped }
+        public enum MovementType { Elastic, Clamped }
         public MovementType movementType { get; set; } = MovementType.Elastic;
     }
 

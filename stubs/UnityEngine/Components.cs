@@ -5,13 +5,12 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
+    public enum ForceMode { Force = 0, Impulse = 1, Acceleration = 5 }
 
     [Flags]
     public enum RigidbodyConstraints
     {
-        None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8, FreezeRotationX = 16, FreezeRotationY = 32,
-        FreezeRotationZ = 64, FreezePosition = 14, FreezeRotation = 112, FreezeAll = 126
+        None = 0, FreezeAll = 126
     }
 
     /// <summary>Moves its object by its own velocity each physics step (EngineLoop calls Simulate). No gravity, no collisions.</summary>
@@ -27,10 +26,9 @@ namespace UnityEngine
         [NonSerialized] Quaternion? m_RotateTo;
 
         public Vector3 position { get { return transform.position; } set { transform.position = value; } }
-        public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
 
         /// <summary>Accumulated until the next physics step, as the engine does: Force and Acceleration act over the step,
-        /// Impulse and VelocityChange at once; Force and Impulse are divided by the mass.</summary>
+        /// Impulse at once; Force and Impulse are divided by the mass.</summary>
         public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
         {
             switch (mode)
@@ -38,7 +36,6 @@ namespace UnityEngine
                 case ForceMode.Force: m_Acceleration += force / mass; break;
                 case ForceMode.Acceleration: m_Acceleration += force; break;
                 case ForceMode.Impulse: m_VelocityChange += force / mass; break;
-                default: m_VelocityChange += force; break;
             }
         }
 
@@ -72,48 +69,18 @@ namespace UnityEngine
     public class Collider : Component
     {
         public bool enabled = true, isTrigger;
-        public Rigidbody attachedRigidbody { get { return GetComponentInParent<Rigidbody>(); } }
-        /// <summary>World-space box around the collider; empty while disabled.</summary>
-        public Bounds bounds { get { return enabled ? WorldBounds() : new Bounds(); } }
-        internal virtual Bounds WorldBounds() { return new Bounds(transform.position, Vector3.zero); }
-
-        // Box through the eight transformed corners of a local box.
-        internal Bounds WorldBox(Vector3 center, Vector3 extents)
-        {
-            Vector3 min = Vector3.one * float.MaxValue, max = Vector3.one * float.MinValue;
-            for (int i = 0; i < 8; i++)
-            {
-                Vector3 p = transform.TransformPoint(center + new Vector3((i & 1) == 0 ? -extents.x : extents.x,
-                    (i & 2) == 0 ? -extents.y : extents.y, (i & 4) == 0 ? -extents.z : extents.z));
-                min = new Vector3(Math.Min(min.x, p.x), Math.Min(min.y, p.y), Math.Min(min.z, p.z));
-                max = new Vector3(Math.Max(max.x, p.x), Math.Max(max.y, p.y), Math.Max(max.z, p.z));
-            }
-            return new Bounds((min + max) * 0.5f, max - min);
-        }
     }
 
     public class BoxCollider : Collider
     {
-        public Vector3 center, size = Vector3.one;
-        internal override Bounds WorldBounds() { return WorldBox(center, size * 0.5f); }
+        public Vector3 size = Vector3.one;
     }
 
-    public class SphereCollider : Collider
-    {
-        public Vector3 center;
-        public float radius = 0.5f;
-        internal override Bounds WorldBounds()
-        {
-            Vector3 s = transform.lossyScale;
-            float scale = Math.Max(Math.Abs(s.x), Math.Max(Math.Abs(s.y), Math.Abs(s.z)));
-            return new Bounds(transform.TransformPoint(center), Vector3.one * (2f * radius * scale));
-        }
-    }
+    public class SphereCollider : Collider { }
 
     public class MeshCollider : Collider
     {
         public Mesh sharedMesh;
-        internal override Bounds WorldBounds() { return sharedMesh == null ? base.WorldBounds() : WorldBox(sharedMesh.bounds.center, sharedMesh.bounds.extents); }
     }
 
     /// <summary>Made by the Host for OnCollisionEnter/Stay/Exit: the other collider and the relative velocity of the two bodies.</summary>
@@ -123,8 +90,6 @@ namespace UnityEngine
         public Collider collider { get; private set; }
         public Vector3 relativeVelocity { get; private set; }
         public GameObject gameObject { get { return collider.gameObject; } }
-        public Transform transform { get { return collider.transform; } }
-        public Rigidbody rigidbody { get { return collider.attachedRigidbody; } }
     }
 
     public class HingeJoint : Component { }
@@ -253,7 +218,6 @@ namespace UnityEngine
             Array.Copy(positions, a, Math.Min(a.Length, positions.Length));
             m_Positions = a;
         }
-        public Vector3 GetPosition(int index) { return m_Positions[index]; }
     }
 
     public class TextMesh : Component
@@ -265,17 +229,12 @@ namespace UnityEngine
     public class Light : Behaviour { }
     public class AudioListener : Behaviour { }
 
-    /// <summary>Render draws nothing. main is the first enabled camera tagged MainCamera.</summary>
+    /// <summary>Render draws nothing.</summary>
     public class Camera : Behaviour
     {
         public float fieldOfView = 60f, nearClipPlane = 0.3f, farClipPlane = 1000f;
         public Matrix4x4 worldToCameraMatrix { get; set; }
         public float aspect { get { return Screen.height > 0 ? (float)Screen.width / Screen.height : 1f; } }
-
-        public static Camera main
-        {
-            get { foreach (Camera c in FindObjectsOfType<Camera>()) if (c.enabled && c.CompareTag("MainCamera")) return c; return null; }
-        }
 
         public void Render() { }
         /// <summary>Only a cube map render texture can take the six faces.</summary>
@@ -291,8 +250,8 @@ namespace UnityEngine
         }
     }
 
-    public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
-    public enum AnimationCullingType { AlwaysAnimate, BasedOnRenderers, BasedOnClipBounds, BasedOnUserBounds }
+    public enum WrapMode { Default = 0, Once = 1, Loop = 2 }
+    public enum AnimationCullingType { AlwaysAnimate, BasedOnUserBounds }
 
     public class AnimationClip : Object
     {
@@ -370,7 +329,6 @@ namespace UnityEngine
             return true;
         }
 
-        public void Stop() { foreach (AnimationState s in States) { s.enabled = false; s.time = 0f; } }
         public void Rewind() { foreach (AnimationState s in States) s.time = 0f; }
 
         /// <summary>Fades the state's weight to targetWeight over fadeLength seconds; the state plays meanwhile.</summary>
@@ -412,16 +370,12 @@ namespace UnityEngine
 
     public class AudioClip : Object { public float length; }
 
-    /// <summary>Plays nothing; a clip counts as playing for its length (or until Stop, when looping).</summary>
+    /// <summary>Plays nothing; a one-shot clip counts as playing for its length.</summary>
     public class AudioSource : Behaviour
     {
-        public AudioClip clip;
-        public bool loop;
-        [NonSerialized] float m_PlayEnd, m_OneShotEnd;
+        [NonSerialized] float m_OneShotEnd;
 
-        public bool isPlaying { get { return Time.time < m_PlayEnd || Time.time < m_OneShotEnd; } }
-        public void Play() { m_PlayEnd = clip == null ? 0f : loop ? float.MaxValue : Time.time + clip.length; }
-        public void Stop() { m_PlayEnd = m_OneShotEnd = 0f; }
+        public bool isPlaying { get { return Time.time < m_OneShotEnd; } }
         public void PlayOneShot(AudioClip clip)
         {
             if (clip == null) { Debug.LogError("PlayOneShot was called with a null AudioClip."); return; }

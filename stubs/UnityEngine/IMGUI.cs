@@ -25,7 +25,6 @@ namespace UnityEngine
     public class GUIContent
     {
         public string text = "";
-        public GUIContent() { }
         public GUIContent(string text) { this.text = text; }
     }
 
