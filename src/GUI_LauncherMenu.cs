@@ -7,6 +7,7 @@ public class GUI_LauncherMenu : MonoBehaviour
 
     void Awake()
     {
+        GUIPanels.Register(this, "LauncherMenu");
         if (m_Network == null)
             m_Network = GetComponent<TINetwork>();
     }

@@ -222,7 +222,7 @@ namespace NetworkingShim
 
         public static void Disconnect(Int32 timeout)
         {
-            if (isServer || isClient) { Queue(() => Broadcast("OnDisconnectedFromServer", NetworkDisconnection.Disconnected)); }
+            Boolean connected = isServer || isClient;
             s_Listener?.Stop();
             s_Clients.Keys.ToList().ForEach(c => c.Close());
             s_Clients.Clear();
@@ -232,6 +232,8 @@ namespace NetworkingShim
             s_Listener = null;
             isServer = isClient = false;
             player = LocalPlayer(0);
+            // This peer's own objects learn it during the call, once it is no longer connected
+            if (connected) { Broadcast("OnDisconnectedFromServer", NetworkDisconnection.Disconnected); }
         }
 
         public static NetworkViewID AllocateViewID()

@@ -142,8 +142,8 @@ public class PlayerManager_Marbles : MonoBehaviour
         // Local setup of controller stuff
         playerController.BroadcastMessage("PostAwake", SendMessageOptions.DontRequireReceiver);
 
-        // Only on host machine, sync local & remote clients players.
-        if (Network.isServer)
+        // Every networked peer has the other peers make a remote controller for its player.
+        if (Game_Marbles.IsNetworked())
         {
             m_NetView.RPC("RPC_CreateRemoteController", RPCMode.Others, playerIndex, allocatedId);
         }

@@ -3,7 +3,7 @@
 using System.Net;
 using UnityEngine;
 
-static class LauncherScene
+public static class LauncherScene
 {
     public static void Build()
     {

@@ -109,18 +109,96 @@ public class LauncherTests
         });
     }
 
+    // L7: the menu's Disconnect returns a host to HostOrJoin; one configured to host at once is back in its lobby.
     [Fact]
-    public void AConfiguredChoiceOpenedFromHostOrJoinsOnEnableStaysOpen()
+    public void MenuDisconnectReturnsToHostOrJoinAndAnAutoconfiguredHostToItsLobby()
+    {
+        int port = FreePort(false), castPort = FreePort(true);
+        var errors = new List<string>();
+        Application.LogCallback onLog = (text, stack, type) => { if (type == LogType.Error) errors.Add(text); };
+        Application.logMessageReceived += onLog;
+        try
+        {
+            foreach (bool autoconfigure in new[] { false, true })
+            {
+                World.Fresh();
+                WithLaunchConfig(autoconfigure ? "host_or_join=host\nhost_autoconfigure=true\n" : "", () =>
+                {
+                    GameObject go = Launcher();
+                    go.GetComponent<TINetwork>().m_GamePort = port;
+                    go.AddComponent<PellaRenHostBroadcast>().m_BroadcastAddress = IPAddress.Loopback.ToString();
+                    go.GetComponent<PellaRenHostBroadcast>().m_BroadcastPort = castPort;
+                    var lobby = go.AddComponent<GUI_GameLobby>();
+                    lobby.enabled = false;
+                    go.AddComponent<GUI_LauncherMenu>();
+                    go.SetActive(true);
+                    World.Run(World.Step);
+                    if (!autoconfigure)
+                    {
+                        GUI.QueueClick("Host Game");
+                        World.Run(World.Step);
+                        GUI.QueueClick("Start Server");
+                    }
+                    Assert.True(RunUntil(() => lobby.enabled && Network.isServer));
+
+                    Level.Tap(KeyCode.Escape);
+                    GUI.QueueClick("Disconnect");
+                    World.Run(World.Step);
+                    var hostOrJoin = go.GetComponent<GUI_HostOrJoin>();
+                    Assert.True(RunUntil(() => autoconfigure ? lobby.enabled && Network.isServer : hostOrJoin.enabled));
+                    Assert.Equal(autoconfigure, lobby.enabled && Network.isServer && !hostOrJoin.enabled);
+                    Assert.False(go.GetComponent<GUI_HostSetup>().enabled);
+                });
+            }
+            Assert.Empty(errors);
+        }
+        finally
+        {
+            Application.logMessageReceived -= onLog;
+            Network.Disconnect(0);
+            World.Fresh();
+        }
+    }
+
+    // L8: the log overlay draws what is logged; BackQuote hides it.
+    [Fact]
+    public void LogOverlayDrawsLoggedLinesUntilBackQuoteHidesThem()
     {
         World.Fresh();
-        WithLaunchConfig("host_or_join=host\n", () =>
-        {
-            GameObject go = Launcher();
-            go.SetActive(true);
-            World.Run(World.Step);
-            Assert.False(go.GetComponent<GUI_HostOrJoin>().enabled);
-            Assert.True(go.GetComponent<GUI_HostSetup>().enabled);
-        });
+        new GameObject("Overlay").AddComponent<LogOverlay>();
+        Debug.Log("overlay line");
+        World.Run(World.Step);
+        Assert.Contains(GUI.lastFrame, control => control.StartsWith("Label \"overlay line\""));
+        Level.Tap(KeyCode.BackQuote);
+        World.Run(World.Step);
+        Assert.DoesNotContain(GUI.lastFrame, control => control.Contains("overlay line"));
+    }
+
+    // L10: a host, a player and a colour read back from their JSON; text that is not JSON is refused.
+    [Fact]
+    public void HostPlayerAndColourReadBackFromTheirJsonAndBadJsonIsRefused()
+    {
+        var host = new HostData { comment = "hi", connectedPlayers = 1, gameName = "game", gameType = "[TI]MyGame",
+            ip = new[] { "127.0.0.1", "::1" }, passwordProtected = true, playerLimit = 4, port = 19510, useNat = false };
+        var readHost = new HostData { ip = new[] { "x", "y", "z" }, useNat = true };
+        Assert.True(PellaRen.PellaRenUtils.FromJson(PellaRen.PellaRenUtils.ToJson(host), ref readHost));
+        Assert.Equal(("hi", 1, "game", "[TI]MyGame", true, 4, 19510, false),
+            (readHost.comment, readHost.connectedPlayers, readHost.gameName, readHost.gameType, readHost.passwordProtected, readHost.playerLimit, readHost.port, readHost.useNat));
+        Assert.Equal(host.ip, readHost.ip);
+
+        var player = new NetworkPlayer("127.0.0.1", 47332);
+        var readPlayer = new NetworkPlayer("", 0);
+        Assert.True(PellaRen.PellaRenUtils.FromJson(PellaRen.PellaRenUtils.ToJson(player), ref readPlayer));
+        Assert.Equal((player.ipAddress, player.port), (readPlayer.ipAddress, readPlayer.port));
+
+        Color colour = new Color(1f, 0.5f, 0f, 0.25f), readColour = Color.black;
+        Assert.True(PellaRen.PellaRenUtils.FromJson(PellaRen.PellaRenUtils.ToJson(colour), ref readColour));
+        Assert.Equal(colour, readColour);
+
+        Assert.False(PellaRen.PellaRenUtils.FromJson("{\"r\": 1", ref readColour));
+        Assert.False(PellaRen.PellaRenUtils.FromJson("not json", ref readHost));
+        Assert.False(PellaRen.PellaRenUtils.FromJson("{} {}", ref readPlayer));
+        Assert.Equal(colour, readColour);
     }
 
     [Fact]

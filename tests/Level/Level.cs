@@ -7,6 +7,12 @@ public static class Level
     public static void Load()
     {
         World.Fresh();
+        Build();
+    }
+
+    /// <summary>The scene as a fresh process loads it, in a world that may hold other objects.</summary>
+    public static void Build()
+    {
         // A fresh process: the coin and spinner registries (static, refusing an id twice) and the game's start time.
         typeof(CoinManager).GetField("s_Coins", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         typeof(SpinnerManager).GetField("s_Spinners", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);

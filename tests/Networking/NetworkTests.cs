@@ -6,6 +6,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Text.RegularExpressions;
 using System.Threading;
 using NetworkingShim;
 using UnityEngine;
@@ -33,13 +34,13 @@ sealed class HostPeer : IDisposable
     readonly ConcurrentQueue<string> m_Pending = new ConcurrentQueue<string>();
     readonly ConcurrentQueue<string> m_Lines = new ConcurrentQueue<string>();
 
-    public HostPeer(params string[] setup)
+    public HostPeer(string scene, params string[] setup)
     {
         DirectoryInfo output = new DirectoryInfo(AppContext.BaseDirectory.TrimEnd('/', '\\'));
         string dll = Path.Combine(output.FullName, "../../../../examples/Host/bin", output.Parent.Name, output.Name, "Host.dll");
         var info = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, UseShellExecute = false };
         info.ArgumentList.Add(dll);
-        info.ArgumentList.Add("empty");
+        info.ArgumentList.Add(scene);
         m_Process = Process.Start(info);
         m_Process.OutputDataReceived += (sender, e) => { if (e.Data != null) { m_Lines.Enqueue(e.Data); if (e.Data == "> " + Tick) Write(); } };
         m_Process.BeginOutputReadLine();
@@ -49,6 +50,17 @@ sealed class HostPeer : IDisposable
 
     public void Do(string command) { m_Pending.Enqueue(command); }
     public bool Has(string text) { return m_Lines.Any(line => line.Contains(text)); }
+
+    // The position that the last `show NAME` printed, once its answer came
+    public Vector3? Shown(string name)
+    {
+        string[] lines = m_Lines.ToArray();
+        int i = Array.LastIndexOf(lines, "> show " + name);
+        Match m = i < 0 || i + 2 >= lines.Length ? Match.Empty : Regex.Match(lines[i + 2], @"position \(([-\d.]+), ([-\d.]+), ([-\d.]+)\)");
+        if (!m.Success) return null;
+        Func<int, float> at = g => float.Parse(m.Groups[g].Value, System.Globalization.CultureInfo.InvariantCulture);
+        return new Vector3(at(1), at(2), at(3));
+    }
 
     void Write()
     {
@@ -104,7 +116,7 @@ public class NetworkTests
     {
         Fresh();
         int port = FreePort();
-        using var host = new HostPeer("new Net", "add Net NetworkView", "add Net TINetwork", "add Net NetworkMessages", "add Net GameLauncher",
+        using var host = new HostPeer("empty", "new Net", "add Net NetworkView", "add Net TINetwork", "add Net NetworkMessages", "add Net GameLauncher",
             "set Net TINetwork.m_GamePort " + port, "new PM", "add PM NetworkView", "add PM PlayerManager", "new Avatar", "add Avatar NetworkView",
             "set Avatar NetworkView.observed Avatar", "set Avatar NetworkView.stateSynchronization Unreliable", "set Avatar Transform.position 5,6,7",
             "send Net StartServer");
@@ -163,7 +175,7 @@ public class NetworkTests
         Assert.Equal(NetworkConnectionError.NoError, Network.Connect(IPAddress.Loopback.ToString(), port));
         Until(() => seen.m_Seen.Contains("failed ConnectionFailed"));
 
-        using var host = new HostPeer("new Net", "add Net NetworkView", "add Net TINetwork", "add Net NetworkMessages",
+        using var host = new HostPeer("empty", "new Net", "add Net NetworkView", "add Net TINetwork", "add Net NetworkMessages",
             "set Net TINetwork.m_GamePort " + port, "set Net TINetwork.m_PlayerLimit 0", "send Net StartServer");
         Until(() => host.Has("OnServerInitialized()"));
         Assert.Equal(NetworkConnectionError.CreateSocketOrThreadFailure, Network.InitializeServer(4, port, false));
@@ -173,5 +185,46 @@ public class NetworkTests
         Until(() => seen.m_Seen.Contains("failed TooManyConnectedPlayers"));
         Assert.False(Network.isClient);
         Assert.False(host.Has("OnPlayerConnected"));
+    }
+
+    // G1: the Host hosts by clicks and this peer joins through the host browser; after RunGame each peer's marble
+    // shows on the other peer as its proxy and follows it.
+    [Fact]
+    public void EachPeersMarbleShowsOnTheOtherAsAProxyThatFollowsIt()
+    {
+        Fresh();
+        int port = FreePort(), castPort;
+        using (var u = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0))) castPort = ((IPEndPoint)u.Client.LocalEndPoint).Port;
+        using var host = new HostPeer("launcher", "set Launcher TINetwork.m_GamePort " + port,
+            "set Launcher PellaRenHostBroadcast.m_BroadcastPort " + castPort, "frames 2", "click Host Game", "click Start Server");
+        EngineLoop.RegisterScene("level", Level.Build);
+        LauncherScene.Build();
+        GameObject.Find("Launcher").GetComponent<PellaRenHostDiscovery>().m_BroadcastListenPort = castPort;
+        try
+        {
+            string ip = PellaRen.PellaRenUtils.GetLocalIPv4()[0];
+            Until(() => GUI.lastFrame.Contains("Button \"Join Game\" (10,50,150,35)"));
+            GUI.QueueClick("Join Game");
+            Until(() => GUI.lastFrame.Exists(c => c.StartsWith("Button \"" + ip + "\"")));
+            GUI.QueueClick(ip);
+            Until(() => Network.isClient && host.Has("OnPlayerConnected()"));
+
+            host.Do("click Start Game");
+            host.Do("key E");
+            host.Do("key W");
+            Input.SetKey(KeyCode.E, true);
+            Input.SetKey(KeyCode.W, true);
+            GameObject proxy = null;
+            Until(() => (proxy = GameObject.Find("RemoteAvatar_1")) != null && proxy.transform.position.z > 3f
+                && PlayerController.Fetch(1) != null && PlayerController.Fetch(1).m_SpawnedAvatarObject.transform.position.z > 3f, 40f);
+            Assert.InRange(proxy.transform.position.x, -1f, 1f);    // the host's lane, x = 0
+
+            host.Do("show RemoteAvatar_2");
+            Until(() => host.Shown("RemoteAvatar_2") != null);
+            Assert.InRange(host.Shown("RemoteAvatar_2").Value.x, 1f, 3f);    // the client's lane, x = 2
+            Assert.True(host.Shown("RemoteAvatar_2").Value.z > 3f);
+            Assert.False(host.Has("no NetworkView has ViewID"));
+        }
+        finally { Fresh(); }
     }
 }
