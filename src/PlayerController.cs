@@ -168,6 +168,13 @@ public class PlayerController : MonoBehaviour
 
         localUserData.m_SpawnedAvatarObject = spawnedObject;
 
+        // Spawn revive marble fx
+        if (localUserData.m_FxAvatarRevivePrefab != null)
+        {
+            GameObject FXObject = GameObject.Instantiate(localUserData.m_FxAvatarRevivePrefab);
+            FXObject.transform.position = spawnedObject.transform.position;
+        }
+
         // Tell clients to spawn marble on their side.
         if (Game_Marbles.IsNetworked())
         {

@@ -23,6 +23,7 @@ public class Sample_StateMachine : TIFSM
 
     protected override void InitStateMachine()
     {
+        m_StateEnumerationType = typeof(StateNames);
         m_States = new TIState[(int)StateNames.NUM_STATES];
         m_States[(int)StateNames.Setup] = new Setup_State();  
         m_States[(int)StateNames.FindAllPlayers] = new FindAllPlayers_State();  

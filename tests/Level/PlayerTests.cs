@@ -9,18 +9,22 @@ public class PlayerTests
     static Vector3 SpawnAt(string path) { return Level.Find(path).transform.position; }
 
     [Fact]
-    public void PlayerSpawnsAtItsSpawnPointAndRespawnsOnlyAfterTheDelay()
+    public void PlayerSpawnsAtItsSpawnPointWithTheReviveEffectAndRespawnsOnlyAfterTheDelay()
     {
         Level.Load();
         World.Run(0.1f);
         Assert.Equal("Player_1_Avatar", Level.Marble.name);
         Assert.Equal("DynamicEntities", Level.Marble.transform.parent.name);
         Assert.Equal(SpawnAt("Players1/SpawnPoint1"), Level.Marble.transform.position);
+        GameObject revive = Level.Find("FxRevive(Clone)");
+        Assert.Equal(SpawnAt("Players1/SpawnPoint1"), revive.transform.position);
         Level.Player.KillAvatar();
         World.Run(2.5f);
         Assert.True(Level.Marble == null);
         World.Run(0.6f);
         Assert.True(Level.Marble != null);
+        Assert.True(revive == null);
+        Assert.Equal(SpawnAt("Players1/SpawnPoint1"), Level.Find("FxRevive(Clone)").transform.position);
     }
 
     [Fact]
