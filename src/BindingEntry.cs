@@ -329,8 +329,8 @@ public class BindingEntry : MonoBehaviour
             scale = 1f;
 
         _binding = _binding.type == BindingType.ScaleAdjust
-            ? Binding.ForScaleAdjust(scale)
-            : Binding.ForScaleSet(scale);
+            ? _binding.AsScaleAdjust(scale, defaultScaleValue)
+            : _binding.AsScaleSet(scale, defaultScaleValue);
 
         if (bindingConfigPanel != null)
             bindingConfigPanel.UpdateBinding(this, _binding);

@@ -246,6 +246,7 @@ public class JsonIO
         }
 
         var profileFile = Path.Combine(profilesPath, MakeJsonFilename(applicationName, applicationVersion));
+        bindings.application = new ApplicationInfo { name = applicationName, version = applicationVersion };
 
         try
         {

@@ -30,9 +30,15 @@ public class ConfiguratorDataTests
         ConfigFolder.Write(config.Profiles, "p2.json", File("Demo App", 2, "\"bindings\":{}"));
         ConfigFolder.Write(config.Profiles, "p4.json", File("Demo App", 4, "\"bindings\":{}"));
 
-        Assert.True(new JsonIO("actions", "profiles").TryLoadProfile("Demo App", 3, out var actions, out var profile, out _, out _));
+        var jsonIO = new JsonIO("actions", "profiles");
+        Assert.True(jsonIO.TryLoadProfile("Demo App", 3, out var actions, out var profile, out _, out _));
         Assert.Equal(2ul, actions.application.version);
         Assert.Equal(2ul, profile.application.version);
+
+        // Saved under version 3, the profile says so and is the one read next
+        Assert.True(jsonIO.TrySaveProfile("Demo App", 3, profile, out _, out _));
+        Assert.True(jsonIO.TryLoadProfile("Demo App", 3, out _, out profile, out _, out _));
+        Assert.Equal(3ul, profile.application.version);
     }
 
     [Fact]

@@ -59,13 +59,14 @@ public class ConfiguratorRunTests
     public void C3_EditsAreSavedToTheProfileReadBackAndResetToTheSuggestions()
     {
         using var config = new ConfigFolder();
-        config.RunHost(Demo, "wait 0.1", "press InputBindingsButton", "wait 0.1", "hover TileTrigger", "press TileTrigger", "wait 0.1",
+        string edit = config.RunHost(Demo, "wait 0.1", "press InputBindingsButton", "wait 0.1", "hover TileTrigger", "press TileTrigger", "wait 0.1",
             "press Add", "wait 0.1", "press Entry2/ModeRadio/ActionMode", "wait 0.1", "toggle Entry2/Invert", "toggle Entry2/Absolute",
             "press Entry2/ClampRadio/ClampPositive", "press Add", "wait 0.1", "press Entry3/ModeRadio/ScaleMode", "wait 0.1",
-            "type Entry3/ScalePanel/ScaleValue 2.5", "press Entry1/Remove", "wait 0.1");
+            "toggle Entry3/Invert", "type Entry3/ScalePanel/ScaleValue 2.5", "show Entry3/Invert", "press Entry1/Remove", "wait 0.1");
         string saved = config.Profile.Replace(" ", "").Replace("\n", "");
         Assert.Contains("\"/user/hand/right/input/trigger/value\":[{\"type\":\"standard\",\"flags\":7,\"action\":\"jump\"},"
-                      + "{\"type\":\"scale_set\",\"flags\":0,\"value\":2.5}]", saved);
+                      + "{\"type\":\"scale_set\",\"flags\":2,\"value\":2.5}]", saved);
+        Assert.Contains("isOn = True", Shown(edit, "show Entry3/Invert"));
 
         string output = config.RunHost(Demo, "wait 0.1", "press InputBindingsButton", "wait 0.1", "show TileTrigger/Label1/Text",
             "show TileTrigger/Label2/Text", "press TileTrigger", "wait 0.1", "press Reset", "wait 0.1", "show TileTrigger/Label1/Text");
