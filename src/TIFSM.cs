@@ -39,10 +39,10 @@ public class TIFSM : MonoBehaviour
             Debug.Log(info.Name);
         }
 
-        if (stateId <= 0) return "INVALID_STATE_ID";
-        if (stateId >= members.Length) return "INVALID_STATE_ID";     
+        if (stateId < 0) return "INVALID_STATE_ID";
+        if (stateId + 1 >= members.Length) return "INVALID_STATE_ID";     
 
-        return members[stateId].Name;
+        return members[stateId + 1].Name;
     }
 
 	void Start ()
