@@ -42,7 +42,7 @@ namespace UnityEngine.UI
         {
             if (!IsActive() || !IsInteractable()) return;
             try { handler(); }
-            catch (Exception e) { Debug.LogException(e, this); }
+            catch (Exception e) { Debug.LogException(e); }
         }
     }
 

@@ -139,9 +139,8 @@ namespace UnityEngine
     public class Texture2D : Texture { public Texture2D(int width, int height) { this.width = width; this.height = height; } }
     public class RenderTexture : Texture
     {
-        public int depth;
         public bool isCubemap;
-        public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; this.depth = depth; }
+        public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; }
     }
     public class Sprite : Object { }
 
@@ -150,12 +149,11 @@ namespace UnityEngine
     {
         Dictionary<string, Color> m_Colors = new Dictionary<string, Color>();
         Dictionary<string, Texture> m_Textures = new Dictionary<string, Texture>();
-        public Shader shader;
 
-        public Material(Shader shader) { this.shader = shader; name = shader == null ? "" : shader.name; m_Colors["_Color"] = Color.white; }
+        public Material(Shader shader) { name = shader == null ? "" : shader.name; m_Colors["_Color"] = Color.white; }
         public Material(Material source)
         {
-            shader = source.shader; name = source.name;
+            name = source.name;
             m_Colors = new Dictionary<string, Color>(source.m_Colors);
             m_Textures = new Dictionary<string, Texture>(source.m_Textures);
         }

@@ -1,6 +1,6 @@
 // Plain stand-in of the engine's player loop, written for this project: scene registry, activation, engine
 // messages, the frame order (Start, FixedUpdate + physics step, Update, coroutines, LateUpdate, OnGUI, end of
-// frame, destroys), coroutines, Invoke, Instantiate's cloning and level loading. The Host and the tests drive it.
+// frame, destroys), coroutines, Instantiate's cloning and level loading. The Host and the tests drive it.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -13,7 +13,6 @@ namespace UnityEngine
     {
         internal static readonly List<GameObject> s_Roots = new List<GameObject>();
         static readonly List<Coroutine> s_Coroutines = new List<Coroutine>();
-        static readonly List<Invocation> s_Invokes = new List<Invocation>();
         static readonly List<KeyValuePair<Object, float>> s_Destroys = new List<KeyValuePair<Object, float>>();
         static readonly Dictionary<string, Action> s_Scenes = new Dictionary<string, Action>();
         static readonly Dictionary<string, MethodInfo[]> s_Methods = new Dictionary<string, MethodInfo[]>();
@@ -25,8 +24,6 @@ namespace UnityEngine
         public static bool editorMode;
         public static bool quitRequested;
 
-        class Invocation { public MonoBehaviour target; public string method; public float time, repeat; }
-
         public static void RegisterScene(string name, Action build) { s_Scenes[name] = build; }
         public static bool HasScene(string name) { return name != null && s_Scenes.ContainsKey(name); }
 
@@ -34,7 +31,7 @@ namespace UnityEngine
         public static void Reset()
         {
             foreach (GameObject g in s_Roots.ToList()) DestroyNow(g);
-            s_Roots.Clear(); s_Coroutines.Clear(); s_Invokes.Clear(); s_Destroys.Clear(); s_TriggerStays.Clear();
+            s_Roots.Clear(); s_Coroutines.Clear(); s_Destroys.Clear(); s_TriggerStays.Clear();
             s_FixedAccumulator = 0; s_PendingLevel = null; quitRequested = false;
             Time.Reset();
             Input.Reset();
@@ -44,7 +41,6 @@ namespace UnityEngine
         public static void LoadScene(string name)
         {
             foreach (GameObject g in s_Roots.ToList()) if (!g.m_DontDestroyOnLoad) DestroyNow(g);
-            Time.timeSinceLevelLoad = 0;
             s_Scenes[name]();
         }
 
@@ -78,7 +74,6 @@ namespace UnityEngine
                 s_FixedAccumulator -= Time.fixedDeltaTime;
                 float frameDelta = Time.deltaTime;
                 Time.deltaTime = Time.fixedDeltaTime;
-                Time.fixedTime += Time.fixedDeltaTime;
                 Broadcast("FixedUpdate");
                 foreach (Rigidbody rb in FindAll(typeof(Rigidbody)).Cast<Rigidbody>().ToList()) rb.Simulate(Time.fixedDeltaTime);
                 foreach (var pair in s_TriggerStays.ToList())
@@ -87,11 +82,9 @@ namespace UnityEngine
                     Message(pair.Key.gameObject, "OnTriggerStay", pair.Value);
                     Message(pair.Value.gameObject, "OnTriggerStay", pair.Key);
                 }
-                RunCoroutines(typeof(WaitForFixedUpdate));
                 Time.deltaTime = frameDelta;
             }
             Broadcast("Update");
-            RunInvokes();
             RunCoroutines(null);
             Broadcast("LateUpdate");
             if (!editorMode)
@@ -166,7 +159,7 @@ namespace UnityEngine
             try
             {
                 object result = m.Invoke(mb, m.GetParameters().Length == 1 ? new[] { arg } : null);
-                if (result is IEnumerator routine) StartCoroutine(mb, routine, null);
+                if (result is IEnumerator routine) StartCoroutine(mb, routine);
             }
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
             return true;
@@ -267,14 +260,13 @@ namespace UnityEngine
         {
             if (c is MonoBehaviour mb && mb.m_Awoken && Receives(mb)) Call(mb, "OnDestroy", null, false);
             s_Coroutines.RemoveAll(r => r.m_Owner == c);
-            s_Invokes.RemoveAll(i => i.target == c);
             c.m_Destroyed = true;
         }
 
-        // ---- coroutines and Invoke ----
-        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+        // ---- coroutines ----
+        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
-            var co = new Coroutine { m_Owner = owner, m_Routine = routine, m_MethodName = methodName };
+            var co = new Coroutine { m_Owner = owner, m_Routine = routine };
             co.m_Stack.Push(routine);
             s_Coroutines.Add(co);
             Step(co);
@@ -311,30 +303,12 @@ namespace UnityEngine
                 if (co.m_Done || !s_Coroutines.Contains(co)) continue;
                 if (!co.m_Owner || !co.m_Owner.gameObject.activeInHierarchy) { s_Coroutines.Remove(co); continue; }
                 object w = co.m_Wait;
-                Type waitPhase = w is WaitForEndOfFrame || w is WaitForFixedUpdate ? w.GetType() : null;
+                Type waitPhase = w is WaitForEndOfFrame ? w.GetType() : null;
                 if (waitPhase != phase) continue;
                 if (w is WaitForSeconds && Time.time < co.m_ResumeTime) continue;
                 if (w is Coroutine inner && !inner.m_Done) continue;
                 if (w is AsyncOperation op && !op.isDone) continue;
                 Step(co);
-            }
-        }
-
-        internal static void AddInvoke(MonoBehaviour target, string method, float time, float repeat)
-        {
-            s_Invokes.Add(new Invocation { target = target, method = method, time = Time.time + time, repeat = repeat });
-        }
-        internal static void CancelInvoke(MonoBehaviour target, string method) { s_Invokes.RemoveAll(i => i.target == target && (method == null || i.method == method)); }
-        internal static bool IsInvoking(MonoBehaviour target, string method) { return s_Invokes.Any(i => i.target == target && i.method == method); }
-
-        static void RunInvokes()
-        {
-            foreach (Invocation inv in s_Invokes.ToList())
-            {
-                if (!inv.target) { s_Invokes.Remove(inv); continue; }
-                if (inv.time > Time.time || !inv.target.gameObject.activeInHierarchy) continue;
-                if (inv.repeat > 0) inv.time += inv.repeat; else s_Invokes.Remove(inv);
-                Call(inv.target, inv.method, null, false);
             }
         }
 
@@ -346,7 +320,6 @@ namespace UnityEngine
                 foreach (MonoBehaviour mb in g.m_Components.OfType<MonoBehaviour>().Where(b => b.enabled).ToList())
                 {
                     Gizmos.color = Color.white;
-                    Gizmos.matrix = Matrix4x4.identity;
                     Call(mb, "OnDrawGizmos", null, false);
                 }
             Debug.s_Lines.RemoveAll(l => l.Value < Time.time);
@@ -359,7 +332,7 @@ namespace UnityEngine
     /// all fields of engine components).</summary>
     static class Cloner
     {
-        internal static Object Clone(Object original, Transform parent, bool worldStays, Vector3? position, Quaternion? rotation)
+        internal static Object Clone(Object original, Transform parent, bool worldStays)
         {
             if (!(original is GameObject) && !(original is Component))
             {
@@ -375,8 +348,6 @@ namespace UnityEngine
                 if (pair.Key is Component from) CopyFields(from, pair.Value, map);
             EngineLoop.Register(root);
             if (parent != null) root.transform.SetParent(parent, worldStays);
-            if (position.HasValue) root.transform.position = position.Value;
-            if (rotation.HasValue) root.transform.rotation = rotation.Value;
             if (root.activeInHierarchy) foreach (GameObject g in EngineLoop.Subtree(root)) if (g.activeInHierarchy) foreach (Component c in g.m_Components.ToList()) EngineLoop.Activate(c);
             return (Object)map[original];
         }
@@ -476,7 +447,6 @@ namespace UnityEngine
     {
         internal MonoBehaviour m_Owner;
         internal IEnumerator m_Routine;
-        internal string m_MethodName;
         internal readonly Stack<IEnumerator> m_Stack = new Stack<IEnumerator>();
         internal object m_Wait;
         internal float m_ResumeTime;
@@ -484,7 +454,6 @@ namespace UnityEngine
     }
     public sealed class WaitForSeconds : YieldInstruction { internal float m_Seconds; public WaitForSeconds(float seconds) { m_Seconds = seconds; } }
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
     public class AsyncOperation : YieldInstruction
     {
         internal bool m_Done;

@@ -13,8 +13,6 @@ namespace UnityEngine
         public static float deltaTime { get; internal set; }
         public static float unscaledDeltaTime { get; private set; }
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float fixedTime { get; internal set; }
-        public static float timeSinceLevelLoad { get; internal set; }
         public static int frameCount { get; private set; }
 
         internal static void BeginFrame(float dt)
@@ -22,10 +20,9 @@ namespace UnityEngine
             unscaledDeltaTime = dt;
             deltaTime = dt;
             time += deltaTime;
-            timeSinceLevelLoad += deltaTime;
             frameCount++;
         }
-        internal static void Reset() { time = deltaTime = unscaledDeltaTime = fixedTime = timeSinceLevelLoad = 0; frameCount = 0; fixedDeltaTime = 0.02f; }
+        internal static void Reset() { time = deltaTime = unscaledDeltaTime = 0; frameCount = 0; fixedDeltaTime = 0.02f; }
     }
 
     public enum KeyCode
@@ -50,22 +47,21 @@ namespace UnityEngine
     /// before a frame reads as GetKeyDown during that frame.</summary>
     public static class Input
     {
-        static readonly HashSet<KeyCode> s_Held = new HashSet<KeyCode>(), s_Down = new HashSet<KeyCode>(), s_Up = new HashSet<KeyCode>();
+        static readonly HashSet<KeyCode> s_Held = new HashSet<KeyCode>(), s_Down = new HashSet<KeyCode>();
         public static Vector3 mousePosition { get; set; }
         public static Vector2 mouseScrollDelta { get; set; }
 
         public static void SetKey(KeyCode key, bool down)
         {
             if (down && s_Held.Add(key)) s_Down.Add(key);
-            if (!down && s_Held.Remove(key)) s_Up.Add(key);
+            if (!down) s_Held.Remove(key);
         }
         public static void SetMouseButton(int button, bool down) { SetKey(KeyCode.Mouse0 + button, down); }
-        internal static void EndFrame() { s_Down.Clear(); s_Up.Clear(); mouseScrollDelta = Vector2.zero; }
+        internal static void EndFrame() { s_Down.Clear(); mouseScrollDelta = Vector2.zero; }
         internal static void Reset() { s_Held.Clear(); EndFrame(); mousePosition = Vector3.zero; }
 
         public static bool GetKey(KeyCode key) { return s_Held.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return s_Down.Contains(key); }
-        public static bool GetKeyUp(KeyCode key) { return s_Up.Contains(key); }
         public static bool GetMouseButton(int button) { return GetKey(KeyCode.Mouse0 + button); }
         public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
         public static bool anyKey { get { return s_Held.Count > 0; } }
@@ -82,22 +78,16 @@ namespace UnityEngine
         static float Axis(KeyCode a, KeyCode b) { return GetKey(a) || GetKey(b) ? 1f : 0f; }
     }
 
-    public enum LogType { Error, Assert, Warning, Log, Exception }
+    public enum LogType { Error, Warning, Log, Exception }
 
     public static class Debug
     {
         internal static readonly List<KeyValuePair<string, float>> s_Lines = new List<KeyValuePair<string, float>>();
 
         public static void Log(object message) { Write(LogType.Log, message); }
-        public static void Log(object message, Object context) { Write(LogType.Log, message); }
         public static void LogWarning(object message) { Write(LogType.Warning, message); }
-        public static void LogWarning(object message, Object context) { Write(LogType.Warning, message); }
         public static void LogError(object message) { Write(LogType.Error, message); }
-        public static void LogError(object message, Object context) { Write(LogType.Error, message); }
         public static void LogException(Exception exception) { Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message, exception.StackTrace ?? ""); }
-        public static void LogException(Exception exception, Object context) { LogException(exception); }
-        public static void Assert(bool condition) { if (!condition) Write(LogType.Assert, "Assertion failed"); }
-        public static void Assert(bool condition, object message) { if (!condition) Write(LogType.Assert, message); }
 
         static void Write(LogType type, object message, string stackTrace = "")
         {
@@ -106,13 +96,10 @@ namespace UnityEngine
             Application.Report(text, stackTrace, type);
         }
 
-        public static void DrawLine(Vector3 start, Vector3 end) { DrawLine(start, end, Color.white, 0f); }
         public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration = 0f, bool depthTest = true)
         {
             s_Lines.Add(new KeyValuePair<string, float>("Debug.DrawLine " + start + " -> " + end + " " + color, Time.time + duration));
         }
-        public static void DrawRay(Vector3 start, Vector3 dir) { DrawLine(start, start + dir); }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration = 0f, bool depthTest = true) { DrawLine(start, start + dir, color, duration); }
     }
 
     public static class Application
@@ -145,8 +132,7 @@ namespace UnityEngine
     {
         public static int width { get; private set; } = 1280;
         public static int height { get; private set; } = 720;
-        public static bool fullScreen { get; set; }
-        public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
+        public static void SetResolution(int w, int h, bool full) { width = w; height = h; }
     }
 
     public static class Cursor
@@ -165,14 +151,11 @@ namespace UnityEngine
     {
         internal static readonly List<string> s_Drawn = new List<string>();
         public static Color color { get; set; } = Color.white;
-        public static Matrix4x4 matrix { get; set; } = Matrix4x4.identity;
 
         static void Add(string what) { s_Drawn.Add(what + " " + color); }
-        static Vector3 P(Vector3 v) { return matrix.MultiplyPoint3x4(v); }
-        public static void DrawLine(Vector3 from, Vector3 to) { Add("Line " + P(from) + " -> " + P(to)); }
-        public static void DrawRay(Vector3 from, Vector3 direction) { Add("Ray " + P(from) + " dir " + matrix.MultiplyVector(direction)); }
-        public static void DrawRay(Ray r) { DrawRay(r.origin, r.direction); }
-        public static void DrawWireCube(Vector3 center, Vector3 size) { Add("WireCube " + P(center) + " size " + size); }
-        public static void DrawSphere(Vector3 center, float radius) { Add("Sphere " + P(center) + " r " + radius.ToString(CultureInfo.InvariantCulture)); }
+        public static void DrawLine(Vector3 from, Vector3 to) { Add("Line " + from + " -> " + to); }
+        public static void DrawRay(Ray r) { Add("Ray " + r.origin + " dir " + r.direction); }
+        public static void DrawWireCube(Vector3 center, Vector3 size) { Add("WireCube " + center + " size " + size); }
+        public static void DrawSphere(Vector3 center, float radius) { Add("Sphere " + center + " r " + radius.ToString(CultureInfo.InvariantCulture)); }
     }
 }
