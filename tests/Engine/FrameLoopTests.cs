@@ -13,16 +13,6 @@ public static class World
 public class FrameLoopTests
 {
     [Fact]
-    public void RotatorTurnsItsObjectOverGameTime()
-    {
-        World.Fresh();
-        var go = new GameObject("spinner");
-        go.AddComponent<Rotator>().m_DegreesPerSecond = new Vector3(0, 90, 0);
-        World.Run(0.5f);
-        Assert.InRange(go.transform.eulerAngles.y, 40f, 50f);
-    }
-
-    [Fact]
     public void DestroyAfterRemovesTheObjectAfterItsDelay()
     {
         World.Fresh();

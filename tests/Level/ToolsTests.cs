@@ -1,4 +1,4 @@
-using InControl;
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.AI;
 using Xunit;
@@ -8,14 +8,19 @@ using Xunit;
 public class ToolsTests
 {
     [Fact]
-    public void InControlManagerAttachesTheKeyboardWhoseStartIsReturn()
+    public void SimpleExampleReadsTheKeyboardStickThatInControlManagerSetUp()
     {
         World.Fresh();
-        new GameObject("Input").AddComponent<InControlManager>();
-        World.Run(0.1f);
-        Assert.Single(InputManager.Devices);
-        Input.SetKey(KeyCode.Return, true);
-        Assert.True(InputManager.Devices[0].Buttons[(int)MarbleMovement.ButtonId.START].IsPressed);
+        new GameObject("Input", typeof(InControlManager), typeof(SimpleExample));
+        var logs = new List<string>();
+        Application.LogCallback onLog = (text, stack, type) => logs.Add(text);
+        Application.logMessageReceived += onLog;
+        Input.SetKey(KeyCode.D, true);
+        Input.SetKey(KeyCode.S, true);
+        EngineLoop.Frame(World.Step);
+        Application.logMessageReceived -= onLog;
+        Assert.Contains("Attached: Keyboard 1", logs);   // the manager's handler sees the example's pads
+        Assert.Contains("1\n-1\n1\n-1\n", logs);       // both pads' stick: right and down
     }
 
     [Fact]
