@@ -494,7 +494,7 @@ public class BindingEntry : MonoBehaviour
             ClampMode.ClampOff => clampOffButton,
             ClampMode.ClampPositive => clampPositiveButton,
             _ => clampOffButton
-        }, true);
+        }, false);
     }
 
     void SetCompatibleActionTypes(EndpointTarget endpointTarget)

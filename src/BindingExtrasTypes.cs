@@ -154,6 +154,8 @@ public class BindingJsonConverter : JsonConverter<Binding>
                 case JsonToken.Integer:
                     if (lastKeyName == "flags")
                         flags = (ulong?) (reader.Value as long?) ?? 0;
+                    else if (lastKeyName == "value")
+                        bindingValue = (reader.Value as long?) ?? 0;
                     break;
 
                 case JsonToken.String:

@@ -101,6 +101,7 @@ public class CaptureButton : MonoBehaviour
 	private void CaptureStart()
 	{
 		CapturedSequence.Clear();
+		KeyState.Clear();
 		_captureState = CaptureState.Capturing;
 		UpdateCaptureState();
 	}

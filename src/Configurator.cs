@@ -718,7 +718,7 @@ public class Configurator : MonoBehaviour
         // Unless `_bindings` has changed, the new bindings to check will always be null until the user provides their own... but that's probably fine
         _currentBindings = _bindings?.bindings.GetValueOrDefault(_currentActionSetName, new());
         _currentSuggestions = _actions?.suggestions.GetValueOrDefault(T500WandProfile)
-                                       .GetValueOrDefault(_currentActionSetName);
+                                       ?.GetValueOrDefault(_currentActionSetName);
         _currentActions = _actions?.actions.GetValueOrDefault(_currentActionSetName).Actions;
 
         UpdateBindings();

@@ -26,7 +26,7 @@ public static class Keyboard {
 				}
 				return scancodes.Slice(0, 2);
 			case 0xe1:
-				return (scancodes.Length == 6 && scancodes[1] == 0x1d && scancodes[2] == 0x45 && scancodes[3] == 0xe1 && scancodes[4] == 0x9d && scancodes[5] == 0xc5)
+				return (scancodes.Length >= 6 && scancodes[1] == 0x1d && scancodes[2] == 0x45 && scancodes[3] == 0xe1 && scancodes[4] == 0x9d && scancodes[5] == 0xc5)
 					? scancodes.Slice(0, 6) : ReadOnlySpan<byte>.Empty;
 			default:
 				return scancodes.Slice(0, 1);

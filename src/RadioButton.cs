@@ -86,6 +86,7 @@ public class RadioButton : MonoBehaviour {
 		ApplyInitialSelection();
 		if (triggerOnClick && selected)
 		{
+			_lastHighlighted = null;
 			OnButtonClick(selected);
 		}
 	}
@@ -97,15 +98,19 @@ public class RadioButton : MonoBehaviour {
 		foreach (var button in buttons ?? new List<Button>())
 		{
 			var text = button.GetComponentInChildren<TextMeshProUGUI>();
+			var listening = _buttonIndex.ContainsKey(button);
 			_buttonIndex[button] = i++;
 			_buttonText[button] = text;
 			SetColors(text, button,
 				button == initialSelection ? highlightTextColor : normalTextColor,
 				button == initialSelection ? highlightColor : normalColor);
 
-			button.onClick.AddListener(() => {
-				OnButtonClick(button);
-			});
+			if (!listening)
+			{
+				button.onClick.AddListener(() => {
+					OnButtonClick(button);
+				});
+			}
 		}
 
 		UpdateButtonsInteractable();

@@ -104,6 +104,16 @@ public class ConfiguratorDataTests
     }
 
     [Fact]
+    public void C3_AScaleWrittenAsAWholeNumberReads()
+    {
+        using var config = new ConfigFolder();
+        ConfigFolder.Write(config.Profiles, "whole.json", File("Demo App", 3, "\"bindings\":{\"set\":{\"p\":["
+            + "{\"type\":\"scale_set\",\"flags\":0,\"value\":2},{\"type\":\"scale_adjust\",\"flags\":4,\"value\":-1}]}}"));
+        Assert.True(new JsonIO("actions", "profiles").TryLoadProfile("Demo App", 3, out _, out var read, out _, out _));
+        Assert.Equal(new float?[] { 2f, -1f }, read.bindings["set"]["p"].Select(binding => binding.value));
+    }
+
+    [Fact]
     public void C2_EndpointPathsConvertBothWays()
     {
         foreach (EndpointTarget endpoint in Enum.GetValues<EndpointTarget>().Where(target => target != EndpointTarget.Unknown))

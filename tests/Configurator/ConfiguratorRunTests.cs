@@ -90,6 +90,18 @@ public class ConfiguratorRunTests
     }
 
     [Fact]
+    public void C3_ALoadedScaleAdjustBindingShowsTheAdjustLabel()
+    {
+        using var config = new ConfigFolder();
+        ConfigFolder.Write(config.Profiles, "demoapp_3.json", "{\"schema\":0,\"application\":{\"name\":\"Demo App\",\"version\":3},\"bindings\":"
+            + "{\"gameplay\":{\"/user/hand/right/input/trigger/value\":[{\"type\":\"scale_adjust\",\"flags\":0,\"value\":0.5}]}}}");
+        string output = config.RunHost(Demo, "wait 0.1", "press InputBindingsButton", "wait 0.1", "press TileTrigger", "wait 0.1",
+            "show Entry1/ScalePanel/SetLabel", "show Entry1/ScalePanel/AdjustLabel");
+        Assert.Contains("active=False", Shown(output, "show Entry1/ScalePanel/SetLabel"));
+        Assert.Contains("active=True", Shown(output, "show Entry1/ScalePanel/AdjustLabel"));
+    }
+
+    [Fact]
     public void C5_TheSettingsPagesScaleIsSavedInTheProfile()
     {
         using var config = new ConfigFolder();
