@@ -14,7 +14,7 @@ public class GUI_LauncherMenu : MonoBehaviour
 
     void OnGUI()
     {
-        if (Input.GetKeyDown(KeyCode.Escape))
+        if (Event.current.keyCode == KeyCode.Escape && Event.current.type == EventType.KeyDown)
         {
             m_MenuVisible = !m_MenuVisible;
         }

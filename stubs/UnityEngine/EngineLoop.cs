@@ -1,6 +1,6 @@
 // Plain stand-in of the engine's player loop, written for this project: scene registry, activation, engine
-// messages, the frame order (Start, FixedUpdate + physics step, Update, coroutines, LateUpdate, OnGUI, end of
-// frame, destroys), coroutines, Instantiate's cloning and level loading. The Host and the tests drive it.
+// messages, the frame order (Start, FixedUpdate + physics step, Update, coroutines, LateUpdate, OnGUI once per
+// event, end of frame, destroys), coroutines, Instantiate's cloning and level loading. The Host and the tests drive it.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -90,7 +90,7 @@ namespace UnityEngine
             if (!editorMode)
             {
                 GUI.BeginFrame();
-                Broadcast("OnGUI");
+                do Broadcast("OnGUI"); while (GUI.NextEvent());
                 GUI.EndFrame();
             }
             RunCoroutines(typeof(WaitForEndOfFrame));

@@ -1,7 +1,8 @@
 // Plain stand-in of the engine's immediate-mode GUI (GUI, GUIContent, GUIStyle, GUISkin, Event) that src/ calls: nothing is drawn,
 // each control is recorded as a text line for the Host.
-//   GUI.BeginFrame() / GUI.EndFrame(): the frame loop calls them around the OnGUI phase. BeginFrame also makes Event.current a
-//     KeyDown event for a key pressed this frame (Input.GetKeyDown), else a Repaint event.
+//   GUI.BeginFrame() / GUI.NextEvent() / GUI.EndFrame(): as the engine calls OnGUI once per event, the frame loop calls it once
+//     per Event.current: a KeyDown event for each key pressed this frame (Input.GetKeyDown), then a Repaint event. BeginFrame
+//     makes the first event current, NextEvent the next one (false after Repaint). Controls are recorded on Repaint.
 //   GUI.lastFrame: the controls drawn in the last complete frame, in drawing order, e.g.
 //     Button "Host Game" (10,10,150,35)    Label "Name:" (10,50,60,20)    TextField #1 "value" (75,50,200,20)
 //     with " color(r,g,b,a)" appended while GUI.color is not white; a line break in a text shows as \n.
@@ -55,6 +56,7 @@ namespace UnityEngine
         static List<string> s_Drawn = new List<string>(), s_Clicks = new List<string>(), s_QueuedClicks = new List<string>();
         static Dictionary<int, string> s_Fields = new Dictionary<int, string>(), s_QueuedFields = new Dictionary<int, string>();
         static int s_FieldCount;
+        static Queue<Event> s_Events = new Queue<Event>();
         static KeyCode[] s_Keys = (KeyCode[])Enum.GetValues(typeof(KeyCode));
 
         public static void QueueClick(string text) { s_QueuedClicks.Add(text); }
@@ -68,10 +70,18 @@ namespace UnityEngine
             s_QueuedClicks = new List<string>();
             s_Fields = s_QueuedFields;
             s_QueuedFields = new Dictionary<int, string>();
-            Event e = new Event();
             foreach (KeyCode k in s_Keys)
-                if (k > KeyCode.None && k < KeyCode.Mouse0 && Input.GetKeyDown(k)) { e.type = EventType.KeyDown; e.keyCode = k; break; }
-            Event.current = e;
+                if (k > KeyCode.None && k < KeyCode.Mouse0 && Input.GetKeyDown(k)) s_Events.Enqueue(new Event { type = EventType.KeyDown, keyCode = k });
+            s_Events.Enqueue(new Event());
+            NextEvent();
+        }
+
+        public static bool NextEvent()
+        {
+            if (s_Events.Count == 0) return false;
+            Event.current = s_Events.Dequeue();
+            s_FieldCount = 0;
+            return true;
         }
 
         public static void EndFrame()
@@ -83,6 +93,7 @@ namespace UnityEngine
 
         static void Record(string control, string text, Rect r)
         {
+            if (Event.current.type != EventType.Repaint) return;
             string line = string.Format(CultureInfo.InvariantCulture, "{0} \"{1}\" ({2},{3},{4},{5})", control, (text ?? "").Replace("\n", "\\n"), r.x, r.y, r.width, r.height);
             if (color != Color.white) line += string.Format(CultureInfo.InvariantCulture, " color({0:0.##},{1:0.##},{2:0.##},{3:0.##})", color.r, color.g, color.b, color.a);
             s_Drawn.Add(line);
