@@ -142,6 +142,7 @@ public class LauncherTests
                     Assert.True(RunUntil(() => lobby.enabled && Network.isServer));
 
                     Level.Tap(KeyCode.Escape);
+                    Assert.Contains("Button \"Disconnect\" (10,10,150,35)", GUI.lastFrame);
                     GUI.QueueClick("Disconnect");
                     World.Run(World.Step);
                     var hostOrJoin = go.GetComponent<GUI_HostOrJoin>();
@@ -237,6 +238,12 @@ public class LauncherTests
             Assert.Single(discovery.GetHostList());
             World.Run(0.3f);
             Assert.Empty(discovery.GetHostList());
+
+            discovery.enabled = false; // closes the listener under its pending receive
+            System.Threading.Thread.Sleep(100);
+            discovery.enabled = true;
+            send(host("reopened"));
+            Assert.True(RunUntil(() => discovery.GetHostList().Count == 1));
         }
         finally { sender.Shutdown(); }
     }
