@@ -2,9 +2,10 @@
  * Logs a line naming the GameObject and the Unity callback each time the engine sends one of these
  * messages to the component, so attaching it to an object shows the order and frequency of
  * lifecycle, physics, rendering, input, networking and editor events in the console. Every handler
- * makes only that one Debug.Log call and ignores any arguments, so the component changes no game
- * state. Because Update, FixedUpdate, LateUpdate, OnGUI and the render callbacks fire every frame
- * or physics step, the log keeps growing while the component is active.
+ * makes only that one Debug.Log call and ignores any arguments (OnRenderImage also passes the
+ * camera's image on unchanged), so the component changes no game state. Because Update, FixedUpdate,
+ * LateUpdate, OnGUI and the render callbacks fire every frame or physics step, the log keeps growing
+ * while the component is active.
  */
 using UnityEngine;
 
@@ -255,6 +256,7 @@ public class Lifetime : MonoBehaviour
     void OnRenderImage(RenderTexture source, RenderTexture destination)
     {
         Debug.Log(name + ": OnRenderImage()");
+        Graphics.Blit(source, destination);
     }
 
     void OnRenderObject()

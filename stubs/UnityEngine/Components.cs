@@ -142,6 +142,8 @@ namespace UnityEngine
         public bool isCubemap;
         public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; }
     }
+    /// <summary>Nothing is drawn: Blit copies no pixels.</summary>
+    public static class Graphics { public static void Blit(Texture source, RenderTexture dest) { } }
     public class Sprite : Object { }
 
     /// <summary>Holds named colours and textures; "_Color" (white at first) is its main colour.</summary>
