@@ -38,6 +38,11 @@ public class LogOverlay : MonoBehaviour {
 
     }
 
+    private void OnEnable()
+    {
+        Application.RegisterLogCallback(HandleLog);
+    }
+
     private void OnDisable()
     {
         Application.RegisterLogCallback(null);
