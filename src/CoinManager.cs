@@ -16,6 +16,8 @@ public class CoinManager : MonoBehaviour {
 
   void Awake() {
     s_Instance = this;
+    // A level loaded again registers its coins afresh.
+    s_Coins = null;
 
     if (m_NetView == null) {
       m_NetView = GetComponent<NetworkingShim.NetworkView>();

@@ -6,6 +6,7 @@ public class GameLifetime : MonoBehaviour
 
 	private float m_StartTime;
 	private bool m_Ended = false;
+	private bool m_TimeUp = false;
 
 	private NetworkingShim.NetworkView m_NetView;
 
@@ -74,9 +75,10 @@ public class GameLifetime : MonoBehaviour
 		
 		float currentTime = Game_Marbles.time - m_StartTime;
 
-		if ( ( m_TotalGameTime > 0f ) && ( currentTime > m_TotalGameTime ) )
+		if ( ( m_TotalGameTime > 0f ) && ( currentTime > m_TotalGameTime ) && !m_TimeUp )
 		{
 			m_Ended = true;
+			m_TimeUp = true;
 		}
 		
 		if ( m_Ended )
@@ -109,6 +111,7 @@ public class GameLifetime : MonoBehaviour
 	private void ResetGame()
 	{
 		m_Ended = false;
+		m_TimeUp = false;
 		m_StartTime = Game_Marbles.time;
 	}
 

@@ -11,7 +11,7 @@ public class HUDScoreUpdate : MonoBehaviour
 
 	void Start()
 	{
-		coins = 0;
+		coins = -1;
 	}
 
 	void Update()

@@ -80,7 +80,7 @@ public class MarbleMovement : MonoBehaviour
         // reading, both axes start at zero.
         if (TiltFive.Input.TryGetStickTilt(out tiltFiveStickTilt, ControllerIndex.Right, PlayerIndex.One))
         {
-            rawRightValue = tiltFiveStickTilt.x * (m_NegateAxisZ ? -1f : 1f);
+            rawRightValue = tiltFiveStickTilt.x * (m_NegateAxisX ? -1f : 1f);
             rawForwardValue = tiltFiveStickTilt.y * (m_NegateAxisZ ? -1f : 1f);
         }
 
@@ -127,7 +127,7 @@ public class MarbleMovement : MonoBehaviour
 
         if (m_AvatarObject.TryGetComponent(out GroundTracking groundTracking) && (groundTracking.IsOnGround() == false))
         {
-            forceMagnitude *= m_AirControlScalar * scalar;
+            forceMagnitude *= m_AirControlScalar;
         }
 
         m_ForceVector = m_TransformedStickVector * forceMagnitude;

@@ -17,6 +17,6 @@ public class NetworkPlayerController : MonoBehaviour {
 	void FixedUpdate() {
         Vector3 dir = new Vector3(Input.GetAxis("Horizontal"), 0f, Input.GetAxis("Vertical"));
         dir *= m_Scale;
-        GetComponent<Rigidbody>().AddForce(dir * m_Scale, ForceMode.Acceleration);
+        GetComponent<Rigidbody>().AddForce(dir, ForceMode.Acceleration);
 	}
 }

@@ -125,7 +125,12 @@ public class PlayerCamera : MonoBehaviour
             return true;
         }
 
-        // Uses the avatar once it has spawned; until then Update returns early.
+        // Uses the avatar once it has spawned; until then, or with no PlayerController, Update returns early.
+        if (m_PlayerController == null)
+        {
+            return false;
+        }
+
         m_FollowObject = m_PlayerController.m_SpawnedAvatarObject;
         return (m_FollowObject != null);
     }

@@ -107,7 +107,7 @@ public class PlayerController : MonoBehaviour
         {
             InControl.InputDevice input = InControl.InputManager.Devices[m_PlayerIndex.m_Index];
 
-            if (input != null && input.Buttons[(int)MarbleMovement.ButtonId.START].IsPressed && m_SpawnedAvatarObject != null)
+            if (input != null && input.Buttons[(int)MarbleMovement.ButtonId.START].WasPressed && m_SpawnedAvatarObject != null)
             {
                 Restart();
             }

@@ -102,6 +102,8 @@ public class PlayerManager_Marbles : MonoBehaviour
 
     void LocalSyncPlayerControllers()
     {
+        // A peer with no entry in the game config has no player of its own.
+        if (m_LocalPlayerIndex < 0) { return; }
         CreatePlayerController(m_LocalPlayerIndex);
     }
 

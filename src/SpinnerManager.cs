@@ -12,6 +12,7 @@ public class SpinnerManager : MonoBehaviour
     private void Awake()
     {
         s_Instance = this;
+        s_Spinners = null;   // A level loaded again registers its spinners afresh.
 
         if (m_NetView == null) { m_NetView = GetComponent<NetworkView>(); }
     }

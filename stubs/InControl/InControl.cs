@@ -32,6 +32,7 @@ namespace InControl
 
         public float Value { get { return (Held(m_Positive) ? 1f : 0f) - (Held(m_Negative) ? 1f : 0f); } }
         public bool IsPressed { get { return Value != 0f; } }
+        public bool WasPressed { get { return IsPressed && (Input.GetKeyDown(m_Positive) || (m_Negative != KeyCode.None && Input.GetKeyDown(m_Negative))); } }
 
         static bool Held(KeyCode key) { return key != KeyCode.None && Input.GetKey(key); }
     }

@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.Linq;
+using NetworkingShim;
 using UnityEngine;
 using Xunit;
 
@@ -7,6 +9,15 @@ using Xunit;
 public class PlayerTests
 {
     static Vector3 SpawnAt(string path) { return Level.Find(path).transform.position; }
+
+    static List<string> Exceptions(System.Action run)
+    {
+        var logged = new List<string>();
+        Application.LogCallback onLog = (text, stack, type) => { if (type == LogType.Exception) logged.Add(text); };
+        Application.logMessageReceived += onLog;
+        try { run(); } finally { Application.logMessageReceived -= onLog; }
+        return logged;
+    }
 
     [Fact]
     public void PlayerSpawnsAtItsSpawnPointWithTheReviveEffectAndRespawnsOnlyAfterTheDelay()
@@ -74,6 +85,21 @@ public class PlayerTests
     }
 
     [Fact]
+    public void CameraWithNoPlayerControllerWaitsForAnObjectToFollow()
+    {
+        World.Fresh();
+        var ball = new GameObject("ball");
+        var cam = new GameObject("cam", typeof(Camera)).AddComponent<PlayerCamera>();
+        cam.m_DefaultCamera = cam.GetComponent<Camera>();
+        cam.m_Offset = new Vector3(0, 5, -10);
+        Assert.Empty(Exceptions(() => World.Run(0.1f)));
+        cam.m_FollowObject = ball;
+        ball.transform.position = new Vector3(1, 2, 3);
+        World.Run(0.1f);
+        Assert.Equal(new Vector3(1, 7, -7), cam.transform.position);
+    }
+
+    [Fact]
     public void TouchingACoinScoresItAndAHardKnockEjectsItsShareOfCoins()
     {
         Level.Load();
@@ -91,6 +117,19 @@ public class PlayerTests
         Level.Touch(Level.Marble, other, new Vector3(0, 0, 55)); // halfway from 10 to 100: 5% of 101
         Assert.Equal(96, Level.Player.m_Coins);
         Assert.Equal(5, Object.FindObjectsOfType<Oscillate>().Count(o => o.name == "CoinDrop(Clone)" && !o.enabled));
+    }
+
+    // The launcher's next game loads the level again in the same process: its coins register afresh, and the
+    // server's sync gives each of them its id.
+    [Fact]
+    public void LevelLoadedAgainRegistersItsCoinsAfresh()
+    {
+        Level.Load();
+        World.Run(0.1f);
+        EngineLoop.RegisterScene("level", LevelScene.Build);
+        Assert.Empty(Exceptions(() => { Application.LoadLevelAsync("level"); World.Run(0.1f); }));
+        Level.Find("Game").GetComponent<CoinManager>().SyncCoins();
+        Assert.All(new[] { "Coin1", "Coin2", "Coin3" }, coin => Assert.True(Level.Find(coin).GetComponent<NetworkView>().viewID.isMine));
     }
 
     [Fact]
