@@ -57,6 +57,7 @@ public class AnimationDriver : MonoBehaviour {
 	}
 
 	public void BlendAction(string animName){
+		CurrentAction = animName;
 
 		//for each animation in the Action list, blend it in or out
 		foreach(AnimationState state in ActionAnimations){

@@ -1,6 +1,7 @@
 /*
- * While a rigidbody stays in the trigger, this pushes it along the pad's forward axis every
- * physics step, and it spawns the boost effect once when something enters.
+ * While a collider with a rigidbody (its own or a parent's) stays in the trigger, this pushes the
+ * body along the pad's forward axis every physics step, and it spawns the boost effect at the pad
+ * once when something enters.
  */
 using UnityEngine;
 
@@ -10,12 +11,14 @@ public class BoostPad : MonoBehaviour {
 
   void OnTriggerEnter(Collider c) {
     if (m_FxBoostPrefab != null) {
-      Instantiate(m_FxBoostPrefab);
+      Instantiate(m_FxBoostPrefab).transform.position = transform.position;
     }
   }
 
   void OnTriggerStay(Collider c) {
     Vector3 force = transform.forward * m_ForceMagnitude;
-    c.GetComponent<Rigidbody>().AddForce(force, ForceMode.Force);
+    if (c.attachedRigidbody != null) {
+      c.attachedRigidbody.AddForce(force, ForceMode.Force);
+    }
   }
 }

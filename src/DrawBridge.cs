@@ -1,7 +1,7 @@
 /*
- * Drives a bridge's local Z rotation. While the trigger is down and m_Reverse is set, the angle
- * moves at m_DownRate, and otherwise at m_UpRate. In both cases it is clamped between m_UpAngle
- * and m_DownAngle.
+ * Drives a bridge's local Z rotation. While the trigger is down (or, with m_Reverse set, while it
+ * is up), the angle moves at m_DownRate, and otherwise at m_UpRate. In both cases it is clamped
+ * between m_UpAngle and m_DownAngle.
  */
 using UnityEngine;
 
@@ -32,7 +32,7 @@ public class DrawBridge : MonoBehaviour {
       return;
     }
 
-    if (m_Trigger.IsDown() && m_Reverse) {
+    if (m_Trigger.IsDown() != m_Reverse) {
       m_Angle += m_DownRate * Time.deltaTime;
     } else {
       m_Angle += m_UpRate * Time.deltaTime;

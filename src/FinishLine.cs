@@ -28,8 +28,9 @@ public class FinishLine : MonoBehaviour {
   void RegisterFinish(PlayerController pc) {
     // If already in hand, return.
     float safety = 0.0f;
-    // A player already recorded in m_FinishedPlayers returns early, with no effect and no report.
-    if (m_FinishedPlayers.TryGetValue(pc, out safety)) {
+    // A player recorded in m_FinishedPlayers at its clock's time (stopped since that finish) returns early,
+    // with no effect and no report; after its restart the clock runs again, and it may finish again.
+    if (m_FinishedPlayers.TryGetValue(pc, out safety) && safety == pc.m_Time) {
       return;
     }
 
@@ -40,6 +41,7 @@ public class FinishLine : MonoBehaviour {
       m_FxObject.transform.position = transform.position;
     }
 
+    m_FinishedPlayers[pc] = pc.m_Time;
     pc.FinishLine();
   }
 }

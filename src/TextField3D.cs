@@ -35,7 +35,7 @@ public class TextField3D : MonoBehaviour
     void Start () 
     {
         m_GlyphData.Initialize();
-        Text = m_InternalText;
+        m_Dirty = true;
     }
 
     void LateUpdate () 
@@ -64,10 +64,13 @@ public class TextField3D : MonoBehaviour
         string colorString = "";
 
         Vector3 offset = Vector3.zero;
+        stringWidth = 0;
         for (int i = 0; i < m_GlyphRenderers.Count; ++i)
         {
             MeshFilter mf = m_GlyphRenderers[i].GetComponent<MeshFilter>();
             MeshRenderer mr = m_GlyphRenderers[i].GetComponent<MeshRenderer>();
+            if (mr.sharedMaterial != m_Material)
+                Destroy(mr.sharedMaterial);
             mr.sharedMaterial = m_Material;
 
             //Render normally out to existing text length, everything after that
@@ -75,6 +78,7 @@ public class TextField3D : MonoBehaviour
             if (i < m_InternalText.Length)
             {
                 char currentChar = m_InternalText[i];
+                mf.sharedMesh = null;
 
                 if (usingColorString)
                 {
@@ -110,6 +114,7 @@ public class TextField3D : MonoBehaviour
                         escapeChar = false;
                     }
 
+                    escapeChar = false;
                     continue;
                 }
                 else

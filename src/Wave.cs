@@ -76,7 +76,7 @@ public class Wave : MonoBehaviour {
 			_sections[i-1].transform.localScale = new Vector3(Width, Thickness, mag);
 			var tr = _sections[i-1].transform;
 			tr.position = meanPoint;
-			tr.rotation = worldRot * Quaternion.LookRotation(dir, worldUp);
+			tr.rotation = Quaternion.LookRotation(worldRot * dir, worldUp);
 		}
 	}
 

@@ -238,7 +238,7 @@ public static class LevelScene
         Box(bridgeTrigger, true, 4, 2, 1);
         Trigger trigger = Add<Trigger>(bridgeTrigger);
         GameObject bridge = Obj("DrawBridge", null, 20, 0, 80);
-        Add<DrawBridge>(bridge, d => { d.m_Reverse = true; d.m_DownRate = -30; d.m_Trigger = trigger; d.m_BridgeTransform = Look(Obj("Deck", bridge), Color.gray).transform; });
+        Add<DrawBridge>(bridge, d => { d.m_DownRate = -30; d.m_Trigger = trigger; d.m_BridgeTransform = Look(Obj("Deck", bridge), Color.gray).transform; });
         GameObject hub = Obj("SpinnerHub", null, 20, 1, 88);
         Body(hub, false);
         Add<HingeJoint>(hub);

@@ -69,6 +69,8 @@ namespace UnityEngine
     public class Collider : Component
     {
         public bool enabled = true, isTrigger;
+        /// <summary>The Rigidbody on this object or the nearest parent that has one; null if none.</summary>
+        public Rigidbody attachedRigidbody { get { for (Transform t = transform; t != null; t = t.parent) { Rigidbody r = t.GetComponent<Rigidbody>(); if (r != null) return r; } return null; } }
     }
 
     public class BoxCollider : Collider

@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.AI;
 using Xunit;
 
-// G12-G14: input devices, the editor's level module, nav requests.
+// G12-G14: input devices, the editor's level module, nav requests, the animation driver.
 [Collection("World")]
 public class ToolsTests
 {
@@ -44,6 +44,24 @@ public class ToolsTests
             Assert.Same(module.m_Mesh, module.GetComponent<MeshCollider>().sharedMesh);
         }
         finally { EngineLoop.editorMode = false; }
+    }
+
+    [Fact]
+    public void AnimationDriverTracksTheActionItBlendsIn()
+    {
+        World.Fresh();
+        var anim = new GameObject("Figure").AddComponent<Animation>();
+        anim.playAutomatically = false;
+        anim.AddClip(new AnimationClip { name = "Wave", length = 1, wrapMode = WrapMode.Loop }, "Wave");
+        var driver = anim.gameObject.AddComponent<AnimationDriver>();
+        driver.MotionNames = new string[0];
+        driver.ActionNames = new[] { "Wave" };
+        World.Run(0.05f);
+        driver.BlendAction("Wave");
+        Assert.True(driver.HasAction());
+        Assert.False(driver.IsAnimationDone());
+        World.Run(1.1f);
+        Assert.True(driver.IsAnimationDone());
     }
 
     [Fact]

@@ -27,6 +27,13 @@ public class TrackTests
         World.Run(0.2f);
         Assert.InRange(speed, 19.5f, 20.5f); // 40 N for 0.5 s
         Assert.Equal(speed, Body().velocity.z);
+        var rider = new GameObject("Rider").AddComponent<Rigidbody>();   // its collider on a child, and one with no body
+        GameObject shell = new GameObject("Shell", typeof(SphereCollider)), loose = new GameObject("Loose", typeof(SphereCollider));
+        shell.transform.parent = rider.transform;
+        Level.Enter("BoostPad", shell);
+        Level.Enter("BoostPad", loose);
+        World.Run(0.5f);
+        Assert.InRange(rider.velocity.z, 19f, 20.5f);
     }
 
     [Fact]
@@ -80,6 +87,53 @@ public class TrackTests
         Level.Enter("BridgeTrigger", marble, false);
         World.Run(1f);
         Assert.Equal(75f, deck.localEulerAngles.z, 0);
+        Level.Find("DrawBridge").GetComponent<DrawBridge>().m_Reverse = true;   // reversed: lowers while the trigger is up
+        World.Run(1f);
+        Assert.Equal(45f, deck.localEulerAngles.z, 0);
+    }
+
+    [Fact]
+    public void FinishLineTakesAPlayerOnceUntilItRestarts()
+    {
+        Level.Play();
+        World.Run(2f);
+        Level.Enter("Finish", Level.Marble);
+        Level.Enter("Finish", Level.Marble, false);
+        Level.Enter("Finish", Level.Marble);
+        World.Run(0.1f);
+        Assert.Single(Object.FindObjectsOfType<ParticleFX>(), p => p.name == "FxFinish(Clone)");
+        World.Run(14f);   // one restart, and the marble spawned again
+        Assert.True(Level.Player.m_Movement.enabled);
+        Level.Enter("Finish", Level.Marble);
+        Assert.False(Level.Player.m_Movement.enabled);
+    }
+
+    [Fact]
+    public void TextField3DLaysOutEachTextAfresh()
+    {
+        World.Fresh();
+        var glyphs = ScriptableObject.CreateInstance<TextGlyphData>();
+        glyphs.m_SpaceWidth = 0.5f;
+        Mesh a = new Mesh { vertices = new[] { Vector3.zero, new Vector3(1, 1, 0) } };
+        glyphs.m_Glyphs = new System.Collections.Generic.List<GlyphData> { new GlyphData { m_Char = "A", m_Mesh = a } };
+        var text = new GameObject("Text").AddComponent<TextField3D>();
+        text.m_GlyphData = glyphs;
+        text.m_Material = new Material(Shader.Find("Text"));
+        text.m_InternalText = "A A";   // as the inspector sets it
+        EngineLoop.Frame(World.Step);
+        Assert.Equal(2.5f, text.stringWidth);
+        Assert.Same(a, Level.Find("Text/Glyph2").GetComponent<MeshFilter>().sharedMesh);
+        text.Text = "\\qA";   // an unknown escape is dropped and the rest laid out
+        EngineLoop.Frame(World.Step);
+        Assert.Equal(1f, text.stringWidth);
+        Assert.Null(Level.Find("Text/Glyph0").GetComponent<MeshFilter>().sharedMesh);
+        text.Text = "{FF0000}A";
+        EngineLoop.Frame(World.Step);
+        Material red = Level.Find("Text/Glyph8").GetComponent<MeshRenderer>().sharedMaterial;
+        text.Text = "{00FF00}A";
+        EngineLoop.Frame(World.Step);
+        Assert.True(red == null);
+        Assert.Equal(Color.green, Level.Find("Text/Glyph8").GetComponent<MeshRenderer>().sharedMaterial.color);
     }
 
     [Fact]
@@ -118,7 +172,9 @@ public class TrackTests
     public void SceneryMovesOverGameTime()
     {
         Level.Load();
+        Level.Find("Wave").transform.rotation = Quaternion.Euler(90, 0, 0);   // tipped: sections stay across the wave's plane
         World.Run(0.5f);
+        Assert.Equal(1f, Mathf.Abs(Vector3.Dot(Level.Find("Wave/WaveSection(Clone)").transform.right, Level.Find("Wave").transform.forward)), 3);
         Assert.InRange(Level.Find("Windmill").transform.eulerAngles.z, 21f, 22.5f);   // 45 degrees a second
         Assert.InRange(Level.Find("Moon").transform.eulerAngles.y, 7f, 7.5f);         // 15 degrees a second
         Assert.InRange(Level.Find("PendulumArm").transform.eulerAngles.z, 44f, 45f);  // swing of 45 at sin(90 degrees)
