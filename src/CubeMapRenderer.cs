@@ -4,6 +4,7 @@ public class CubeMapRenderer : MonoBehaviour {
 
 	public RenderTexture rtex;
 	public int cubemapSize = 128;
+	private bool m_OwnTexture;
 
 	// Use this for initialization
 	void Start () {
@@ -14,6 +15,7 @@ public class CubeMapRenderer : MonoBehaviour {
 			rtex = new RenderTexture(cubemapSize,cubemapSize,16);
 			rtex.hideFlags = HideFlags.HideAndDontSave;
 			rtex.isCubemap = true;
+			m_OwnTexture = true;
 		}
 		if(GetComponent<Renderer>() != null){
 			GetComponent<Renderer>().material.SetTexture("_Cube",rtex);
@@ -33,6 +35,11 @@ public class CubeMapRenderer : MonoBehaviour {
 	}
 
 	void OnDestroy(){
-		Destroy(rtex);
+		if(m_OwnTexture){
+			Destroy(rtex);
+		}
+		if(GetComponent<Camera>() != null && GetComponent<Renderer>() != null){
+			Destroy(GetComponent<Renderer>().material);
+		}
 	}
 }

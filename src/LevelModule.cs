@@ -88,7 +88,7 @@ public class LevelModule : MonoBehaviour
 
 	void OnDestroy()
 	{
-		if ( m_UpdateGeometry )
+		if ( m_Mesh != null )
 		{
 			if ( Application.isEditor )
 			{

@@ -36,7 +36,7 @@ public class MotionAnimationBlend : MonoBehaviour
 
     void LateUpdate()
     {
-        Speed = agent.velocity.magnitude;
+        if (agent != null) Speed = agent.velocity.magnitude;
         float acceleration = Speed - prevSpeed;
         prevSpeed = Speed;
 
