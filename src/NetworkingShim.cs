@@ -50,54 +50,54 @@ namespace NetworkingShim
             Network.s_Views.Remove(this);
         }
 
-        public RPC RPC(String s, RPCMode mode)
+        public RPC RPC(String name, RPCMode mode)
         {
-            return Network.Send(this, s, mode, null);
+            return Network.Send(this, name, mode, null);
         }
 
-        public RPC RPC(String s, NetworkPlayer networkPlayer, int playerIndex, NetworkPlayer otherNetworkPlayer, Vector3 color, int ready)
+        public RPC RPC(String name, NetworkPlayer target, int playerIndex, NetworkPlayer networkPlayer, Vector3 color, int ready)
         {
-            return Network.Send(this, s, RPCMode.Server, networkPlayer, playerIndex, otherNetworkPlayer, color, ready);
+            return Network.Send(this, name, RPCMode.Server, target, playerIndex, networkPlayer, color, ready);
         }
 
-        public RPC RPC(String s, NetworkPlayer networkPlayer, Boolean success)
+        public RPC RPC(String name, NetworkPlayer target, Boolean success)
         {
-            return Network.Send(this, s, RPCMode.Server, networkPlayer, success);
+            return Network.Send(this, name, RPCMode.Server, target, success);
         }
 
-        public RPC RPC(String s, RPCMode mode, int playerIndex, NetworkViewID networkViewID)
+        public RPC RPC(String name, RPCMode mode, int playerIndex, NetworkViewID networkViewID)
         {
-            return Network.Send(this, s, mode, null, playerIndex, networkViewID);
+            return Network.Send(this, name, mode, null, playerIndex, networkViewID);
         }
 
-        public RPC RPC(String s, RPCMode mode, int playerIndex, NetworkViewID networkViewID, Vector3 position, Quaternion rotation)
+        public RPC RPC(String name, RPCMode mode, int playerIndex, NetworkViewID networkViewID, Vector3 position, Quaternion rotation)
         {
-            return Network.Send(this, s, mode, null, playerIndex, networkViewID, position, rotation);
+            return Network.Send(this, name, mode, null, playerIndex, networkViewID, position, rotation);
         }
 
-        public RPC RPC(String s, RPCMode mode, int playerIndex, NetworkPlayer networkPlayer, Vector3 color, int i)
+        public RPC RPC(String name, RPCMode mode, int playerIndex, NetworkPlayer networkPlayer, Vector3 color, int ready)
         {
-            return Network.Send(this, s, mode, null, playerIndex, networkPlayer, color, i);
+            return Network.Send(this, name, mode, null, playerIndex, networkPlayer, color, ready);
         }
 
-        public RPC RPC(String s, RPCMode mode, NetworkViewID networkViewID)
+        public RPC RPC(String name, RPCMode mode, NetworkViewID networkViewID)
         {
-            return Network.Send(this, s, mode, null, networkViewID);
+            return Network.Send(this, name, mode, null, networkViewID);
         }
 
-        public RPC RPC(String s, RPCMode mode, NetworkPlayer startTime)
+        public RPC RPC(String name, RPCMode mode, NetworkPlayer player)
         {
-            return Network.Send(this, s, mode, null, startTime);
+            return Network.Send(this, name, mode, null, player);
         }
 
-        public RPC RPC(String s, RPCMode mode, float startTime)
+        public RPC RPC(String name, RPCMode mode, float startTime)
         {
-            return Network.Send(this, s, mode, null, startTime);
+            return Network.Send(this, name, mode, null, startTime);
         }
 
-        public RPC RPC(String s, RPCMode mode, string configJson)
+        public RPC RPC(String name, RPCMode mode, string configJson)
         {
-            return Network.Send(this, s, mode, null, configJson);
+            return Network.Send(this, name, mode, null, configJson);
         }
 
     }
