@@ -200,7 +200,7 @@ namespace NetworkingShim
             s_TimeOffset = 0;
             isServer = true;
             player = s_ServerPlayer = LocalPlayer(((IPEndPoint)listener.LocalEndpoint).Port);
-            Start(() => Accept(listener));
+            StartThread(() => Accept(listener));
             Queue(() => Broadcast("OnServerInitialized", null));
             return NetworkConnectionError.NoError;
         }
@@ -211,7 +211,7 @@ namespace NetworkingShim
             if (String.IsNullOrEmpty(IP)) { return NetworkConnectionError.EmptyConnectTarget; }
             TcpClient c = s_Server = new TcpClient(AddressFamily.InterNetwork);
             Queue(null);    // the pump that will deliver the outcome
-            Start(() =>
+            StartThread(() =>
             {
                 try { c.Connect(IP, remotePort); }
                 catch (Exception) { s_Queue.Enqueue(() => Closed(c, NetworkDisconnection.LostConnection)); return; }
@@ -301,7 +301,7 @@ namespace NetworkingShim
             if (action != null) { s_Queue.Enqueue(action); }
         }
 
-        private static void Start(ThreadStart body)
+        private static void StartThread(ThreadStart body)
         {
             new Thread(body) { IsBackground = true }.Start();
         }
@@ -342,7 +342,7 @@ namespace NetworkingShim
             }
             IPEndPoint remote = (IPEndPoint)c.Client.RemoteEndPoint;
             NetworkPlayer p = s_Clients[c] = new NetworkPlayer(remote.Address.ToString(), remote.Port);
-            Start(() => Listen(c));
+            StartThread(() => Listen(c));
             Send(c, Frame(Message.Welcome, p, player, time));
             s_Buffered.ForEach(call => Send(c, call.Frame()));
             Broadcast("OnPlayerConnected", p);
