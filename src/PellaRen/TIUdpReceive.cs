@@ -53,7 +53,7 @@ namespace PellaRen {
 
         void RecordPacket(IPEndPoint endpoint, byte[] bytes) {
             lock (thisLock) {
-                m_PacketQueue0.Enqueue(new TIIPPacket { source = endpoint, bytes = bytes });
+                m_WriteQueue.Enqueue(new TIIPPacket { source = endpoint, bytes = bytes });
             }
         }
 
@@ -65,17 +65,17 @@ namespace PellaRen {
         /// </summary>
         public Queue<TIIPPacket> Read() {
             lock (thisLock) {
-                Queue<TIIPPacket> packetQ = m_PacketQueue0;
+                Queue<TIIPPacket> packetQ = m_WriteQueue;
                 {
-                    m_PacketQueue0 = m_PacketQueue1;
+                    m_WriteQueue = m_ReadQueue;
                 }
-                m_PacketQueue1 = packetQ;
+                m_ReadQueue = packetQ;
 
-                if (m_PacketQueue0.Count != 0) {
+                if (m_WriteQueue.Count != 0) {
                     Debug.LogError("Unserviced packets in the queue!");
                 }
 
-                return m_PacketQueue1;
+                return m_ReadQueue;
             }
         }
 
@@ -99,7 +99,7 @@ namespace PellaRen {
         System.AsyncCallback m_RecieveCallback = null;
 
         // This is a double-buffered implementation of the PacketQueue
-        Queue<TIIPPacket> m_PacketQueue0 = new Queue<TIIPPacket>();
-        Queue<TIIPPacket> m_PacketQueue1 = new Queue<TIIPPacket>();
+        Queue<TIIPPacket> m_WriteQueue = new Queue<TIIPPacket>();
+        Queue<TIIPPacket> m_ReadQueue = new Queue<TIIPPacket>();
     }
 }
