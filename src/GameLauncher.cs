@@ -23,7 +23,7 @@ public class GameLauncher : MonoBehaviour {
     private JSONNode                            m_GameConfig;
     private int                                 m_NumPlayers;
     private NetworkingShim.NetworkPlayer        m_Server;
-    private static GameObject                   m_Entrypoint;
+    private static GameObject                   s_Entrypoint;
 
     void Awake() {
         if (m_Network == null)
@@ -49,7 +49,7 @@ public class GameLauncher : MonoBehaviour {
                     break;
                 }
 
-                string levelName = (string)m_GameConfig["levelName"];
+                string levelName = m_GameConfig["levelName"];
                 m_AsyncLoadingObject = Application.LoadLevelAsync(levelName);
                 if (m_AsyncLoadingObject == null) {
                     Debug.LogError("LoadLevelAsync failed");
@@ -96,8 +96,7 @@ public class GameLauncher : MonoBehaviour {
         m_GameConfig = JSONNode.Parse(configJson);
         m_NumPlayers = m_GameConfig["playerCount"].AsInt;
 
-        IEnumerator coroutine = COLaunchLevel(LoadSceneCallback, this);
-        StartCoroutine(coroutine);
+        StartCoroutine(COLaunchLevel(LoadSceneCallback, this));
     }
 
     private static void LoadSceneCallback(bool success, object userData) {
@@ -151,7 +150,7 @@ public class GameLauncher : MonoBehaviour {
     }
 
     private GameObject CacheAndGetEntrypoint() {
-        if (m_Entrypoint == null) {
+        if (s_Entrypoint == null) {
             var roots = FindObjectsOfType<GameObject>();
             foreach(var root in roots) {
                 if (root.transform.parent == null) {
@@ -160,10 +159,10 @@ public class GameLauncher : MonoBehaviour {
             }
         }
 
-        return m_Entrypoint;
+        return s_Entrypoint;
     }
 
     private void ENTRYPOINT_RESPONSE(GameObject o) {
-        m_Entrypoint = o;
+        s_Entrypoint = o;
     }
 }
