@@ -76,8 +76,7 @@ public class GUI_HostBrowser : MonoBehaviour
                 continue;
 
             Color prevColor = GUI.color;
-            string ip = "";
-            ip = host.data.ip[0].ToString();
+            string ip = host.data.ip[0];
             if (connectingIndex == i)
             {
                 GUI.color = Color.yellow;

@@ -134,10 +134,10 @@ public class PellaRenHostDiscovery : MonoBehaviour
 		int jsonStrLen = fromStr.Length - firstOpenBracIdx;
         string jsonStr = fromStr.Substring(firstOpenBracIdx, jsonStrLen);
         
-        NetworkingShim.HostData obj = new NetworkingShim.HostData();
+        NetworkingShim.HostData hostData = new NetworkingShim.HostData();
         try
         {
-            PellaRen.PellaRenUtils.FromJson(jsonStr, ref obj);
+            PellaRen.PellaRenUtils.FromJson(jsonStr, ref hostData);
         }
         catch (System.Exception ex)
         {
@@ -145,7 +145,7 @@ public class PellaRenHostDiscovery : MonoBehaviour
             return;
         }
 
-        if (obj != null) UpdateOrAddHost(obj);
+        if (hostData != null) UpdateOrAddHost(hostData);
 	}
 
     private void UpdateOrAddHost(NetworkingShim.HostData data)
@@ -165,7 +165,7 @@ public class PellaRenHostDiscovery : MonoBehaviour
         HostEntry host = new HostEntry();
         host.data = data;
         host.timestamp = Time.time;
-        Debug.Log("New Host: " + host.data.ip[0].ToString() + " " + host.timestamp);
+        Debug.Log("New Host: " + host.data.ip[0] + " " + host.timestamp);
         m_DiscoveredHosts.Add(host);
     }
 
