@@ -52,7 +52,7 @@ public class TIFSM : MonoBehaviour
 
 	void Update ()
 	{
-        if (m_CurrentState != (int)(-1))
+        if (m_CurrentState != -1)
         {
             ProcessState(m_CurrentState);
         }
