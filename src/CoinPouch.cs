@@ -55,7 +55,7 @@ public class CoinPouch : MonoBehaviour {
 
     // Spawn some coins.
     for (int i = 0; i < numToEject; i++) {
-      GameObject coinObj = Instantiate(m_CoinPrefab) as GameObject;
+      GameObject coinObj = Instantiate(m_CoinPrefab);
 
       // Pitch -90 turns forward to straight up, so each coin flies in a cone around up that opens
       // m_ConeWidth degrees, at a random heading.

@@ -46,7 +46,7 @@ public class PlayerManager : MonoBehaviour {
 			return;
 		}
 
-		GameObject go = (GameObject)Instantiate(m_NetworkPlayerPrefab);
+		GameObject go = Instantiate(m_NetworkPlayerPrefab);
 		go.name = string.Format("NetPlayer_{0}", index);
 		go.transform.parent = m_SpawnRoot;
 		go.transform.position = pos;
