@@ -27,17 +27,17 @@ public class FinishLine : MonoBehaviour {
 
   void RegisterFinish(PlayerController pc) {
     // If already in hand, return.
-    float safety = 0.0f;
+    float finishTime = 0.0f;
     // A player recorded in m_FinishedPlayers at its clock's time (stopped since that finish) returns early,
     // with no effect and no report; after its restart the clock runs again, and it may finish again.
-    if (m_FinishedPlayers.TryGetValue(pc, out safety) && safety == pc.m_Time) {
+    if (m_FinishedPlayers.TryGetValue(pc, out finishTime) && finishTime == pc.m_Time) {
       return;
     }
 
     // Spawn some FX.
     if (m_FinishedPlayers.Count != 1) {
       // Finish line spawn FX.
-      m_FxObject = Instantiate(m_FxPrefab) as GameObject;
+      m_FxObject = Instantiate(m_FxPrefab);
       m_FxObject.transform.position = transform.position;
     }
 
