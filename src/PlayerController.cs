@@ -148,41 +148,40 @@ public class PlayerController : MonoBehaviour
         PlayerController pc = (PlayerController)userData;
         if (pc == null) { return; }
 
-        PlayerController localUserData = pc;
-        spawnedObject.name = string.Format("{0}_Avatar", localUserData.m_PlayerName);
+        spawnedObject.name = string.Format("{0}_Avatar", pc.m_PlayerName);
 
         // Set player index
         PlayerIndexer pi = spawnedObject.GetComponent<PlayerIndexer>();
-        pi.m_Index = localUserData.m_PlayerIndex.m_Index;
-        if (spawnedObject.TryGetComponent(out CoinPouch pouch)) { pouch.m_CoinPenalty = localUserData.m_TriggerCoinPenalty; }
+        pi.m_Index = pc.m_PlayerIndex.m_Index;
+        if (spawnedObject.TryGetComponent(out CoinPouch pouch)) { pouch.m_CoinPenalty = pc.m_TriggerCoinPenalty; }
 
         // Setup network ids
         if (spawnedObject.TryGetComponent(out NetworkView nv))
         {
-            nv.viewID = localUserData.m_AvatarNetId;
+            nv.viewID = pc.m_AvatarNetId;
             nv.enabled = true;
         }
 
         // PostAwake call once has bee properly setup
         spawnedObject.BroadcastMessage("PostAwake", SendMessageOptions.DontRequireReceiver);
 
-        localUserData.m_SpawnedAvatarObject = spawnedObject;
+        pc.m_SpawnedAvatarObject = spawnedObject;
 
         // Spawn revive marble fx
-        if (localUserData.m_FxAvatarRevivePrefab != null)
+        if (pc.m_FxAvatarRevivePrefab != null)
         {
-            GameObject FXObject = GameObject.Instantiate(localUserData.m_FxAvatarRevivePrefab);
+            GameObject FXObject = GameObject.Instantiate(pc.m_FxAvatarRevivePrefab);
             FXObject.transform.position = spawnedObject.transform.position;
         }
 
         // Tell clients to spawn marble on their side.
         if (Game_Marbles.IsNetworked())
         {
-            localUserData.m_NetView.RPC(
+            pc.m_NetView.RPC(
                 "RPC_SpawnNetworkProxyPlayer",
                 RPCMode.Others,
                 pi.m_Index,
-                localUserData.m_AvatarNetId,
+                pc.m_AvatarNetId,
                 spawnedObject.transform.position,
                 spawnedObject.transform.rotation);
         }
