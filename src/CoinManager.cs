@@ -35,7 +35,6 @@ public class CoinManager : MonoBehaviour {
   public void SyncCoins() {
     foreach (KeyValuePair<int, Coin> kvp in s_Coins) {
       int id = kvp.Key;
-      Coin c = kvp.Value;
 
       NetworkingShim.NetworkViewID viewId = NetworkingShim.Network.AllocateViewID();
       LocalSyncCoin(id, viewId);

@@ -53,8 +53,7 @@ public class PlayerManager_Marbles : MonoBehaviour
         if (m_PlayerControllerPrefab == null) { return false; }
         if (m_PlayerRemotePrefab == null) { return false; }
 
-        int numPlayers = -1;
-        numPlayers = gameConfig["playerCount"].AsInt;
+        int numPlayers = gameConfig["playerCount"].AsInt;
 
         int localPlayer = -1;
         JSONArray players = gameConfig["players"].AsArray;
