@@ -52,7 +52,7 @@ public class FxSpawner : MonoBehaviour {
     );
 
     for (int i = 0; i < m_FxPrefabs.Length; i++) {
-       GameObject fxObj = Instantiate(m_FxPrefabs[i]) as GameObject;
+       GameObject fxObj = Instantiate(m_FxPrefabs[i]);
        fxObj.transform.parent = this.transform;
        fxObj.transform.localPosition = extents;
        fxObj.transform.localRotation = Quaternion.Euler(m_OrientationEulers);

@@ -25,7 +25,7 @@ public class FxTrigger : MonoBehaviour
 
 		foreach ( GameObject go in m_FxPrefabs )
 		{
-			GameObject go2 = (GameObject) GameObject.Instantiate( go );
+			GameObject go2 = GameObject.Instantiate( go );
 
 			go2.transform.parent = m_DynamicRoot;
 			go2.transform.localPosition = Vector3.zero;

@@ -42,7 +42,7 @@ public class ParticleFX : MonoBehaviour
     {
         for (int i = 0; i < m_ParticleCount; i++)
         {
-            GameObject newObj = Instantiate(m_ParticlePrefab) as GameObject;
+            GameObject newObj = Instantiate(m_ParticlePrefab);
 
             // Putting it under it's parent and zeroing, to match when we put the audio on the NetworkedCameraMaster
             newObj.transform.parent = transform;

@@ -177,7 +177,7 @@ public class Wave : MonoBehaviour {
 
     // Create a new wave mesh section
 	GameObject NewSection () {
-        GameObject go = (GameObject)GameObject.Instantiate(SectionPrefab);
+        GameObject go = GameObject.Instantiate(SectionPrefab);
 		go.transform.parent = transform;
 		go.transform.localPosition = Vector3.zero;
 		go.transform.localRotation = Quaternion.identity;
