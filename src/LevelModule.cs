@@ -156,8 +156,8 @@ public class LevelModule : MonoBehaviour
 		int wC = Mathf.CeilToInt( width );
 		int hC = Mathf.CeilToInt( height );
 		
-		int vertCount = (int)( wC + 1 ) * (int)( hC + 1 );
-		int triCount = (int)( wC ) * ( hC ) * 2;
+		int vertCount = ( wC + 1 ) * ( hC + 1 );
+		int triCount = wC * hC * 2;
 		
 		Vector3[] vertices = new Vector3[ vertCount ];
 		Vector2[] uvs = new Vector2[ vertCount ];
@@ -171,10 +171,10 @@ public class LevelModule : MonoBehaviour
 		{
 			for ( int y = 0; y <= wC; y += 1 )
 			{
-				float xD = (float)y;
+				float xD = y;
 				float xP = widthDir * ( xD > width ? width : xD );
 				
-				float yD = (float)x;
+				float yD = x;
 				float yP = heightDir * ( yD > height ? height : yD );
 				
 				vertices[ index ] = q * new Vector3( xP, 0, yP );
