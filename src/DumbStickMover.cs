@@ -71,10 +71,10 @@ public class DumbStickMover : MonoBehaviour {
     // File.Create overwrites foo.txt in the working directory, and GetBytes emits no byte-order
     // mark even though the encoding is built with one.
     using (FileStream fs = File.Create("foo.txt")) {
-      UTF8Encoding value = new UTF8Encoding(true);
+      UTF8Encoding encoding = new UTF8Encoding(true);
 
       // Add content text to the file.
-      byte[] encodedText = value.GetBytes(finalContent);
+      byte[] encodedText = encoding.GetBytes(finalContent);
       fs.Write(encodedText, 0, encodedText.Length);
     } // end using file stream
   }

@@ -44,8 +44,8 @@ public class WindowStickMover : MonoBehaviour {
 		string persist = "";
 		persist += "e:" + ext.ToString ("F8") + "\n" + step.ToString ("F8");
 		using(FileStream s = File.Create("ext.txt")){
-			byte[] obj = new UTF8Encoding(true).GetBytes(persist);
-			s.Write(obj, 0, obj.Length);
+			byte[] bytes = new UTF8Encoding(true).GetBytes(persist);
+			s.Write(bytes, 0, bytes.Length);
 		}
 	}
 }
