@@ -377,13 +377,13 @@ public class Configurator : MonoBehaviour
                     // The `--ver` parameter requires a version number to be passed afterwards.
                     if (nextIsVer)
                     {
-                        if (!uint.TryParse(arg, out var temp))
+                        if (!uint.TryParse(arg, out var version))
                         {
                             error = ParseCommandLineError.VersionInvalid;
                             return false;
                         }
                         
-                        appVer = temp;
+                        appVer = version;
                     }
                     break;
             }
@@ -673,7 +673,7 @@ public class Configurator : MonoBehaviour
         newTile.target = target;
 
         newTile.GetComponent<Button>().onClick.AddListener(() => OnEndpointTileClick(newTile));
-        newTile.OnPointerEvent.AddListener(OnEndpointTileMouseEnter);
+        newTile.OnPointerEvent.AddListener(OnEndpointTilePointerEvent);
         
         rect.gameObject.SetActive(true);
 
@@ -799,27 +799,27 @@ public class Configurator : MonoBehaviour
         var xIsNeg = diff.x < 0f;
         var yIsPos = diff.y >= 0f;
         var yIsNeg = diff.y < 0f;
-        var xAbsIsBigger = Mathf.Abs(diff.y) - Mathf.Abs(diff.x) >= 0f;
+        var yAbsIsBigger = Mathf.Abs(diff.y) - Mathf.Abs(diff.x) >= 0f;
 
         // Figure out which octant we're in and how we need to configure the line so that there are only two segments.
 
         if (xIsPos && yIsPos)
-            return xAbsIsBigger
+            return yAbsIsBigger
                  ? new Vector3(finish.x, start.y + diff.x, finish.z)
                  : new Vector3(start.x + diff.y, finish.y, finish.z);
 
         if (xIsPos && yIsNeg)
-            return xAbsIsBigger
+            return yAbsIsBigger
                  ? new Vector3(finish.x, start.y - diff.x, finish.z)
                  : new Vector3(start.x - diff.y, finish.y, finish.z);
 
         if (xIsNeg && yIsPos)
-            return xAbsIsBigger
+            return yAbsIsBigger
                  ? new Vector3(finish.x, start.y - diff.x, finish.z)
                  : new Vector3(start.x - diff.y, finish.y, finish.z);
 
         if (xIsNeg && yIsNeg)
-            return xAbsIsBigger
+            return yAbsIsBigger
                  ? new Vector3(finish.x, start.y + diff.x, finish.z)
                  : new Vector3(start.x + diff.y, finish.y, finish.z);
 
@@ -916,9 +916,9 @@ public class Configurator : MonoBehaviour
 
         // we can't point at the thing in the scroll view if it's offscreen,
         // so then we also have to make the line go away:
-        var unityIsStupid = wandHighlight.GetHintLineEnd();
+        var hintLineEnd = wandHighlight.GetHintLineEnd();
         
-        if (unityIsStupid == null)
+        if (hintLineEnd == null)
         {
             hintLine.gameObject.SetActive(false);
             return;
@@ -930,7 +930,7 @@ public class Configurator : MonoBehaviour
         // this thing's transform is in canvas space and is not identity
         linePoints[0] = _endpointTilesScrollRectTransform.TransformPoint(endpointTile.GetHintLineStart());
         linePoints[1] = linePoints[0] + new Vector3(-0.2f, 0f, 0f);
-        linePoints[3] = unityIsStupid.Value;
+        linePoints[3] = hintLineEnd.Value;
         linePoints[3].z = linePoints[0].z; // also don't want to draw behind/in front of things if we point at them
         linePoints[2] = ComputeLineCenter(linePoints[1], linePoints[3]);
 
@@ -938,7 +938,7 @@ public class Configurator : MonoBehaviour
         hintLine.gameObject.SetActive(true);
     }
 
-    private void OnEndpointTileMouseEnter(EndpointTile endpointTile, EndpointTile.PointerEventType eventType)
+    private void OnEndpointTilePointerEvent(EndpointTile endpointTile, EndpointTile.PointerEventType eventType)
     {
         if (eventType == EndpointTile.PointerEventType.Enter)
         {
