@@ -338,7 +338,7 @@ public class BindingEntry : MonoBehaviour
 
     void SetFlagAbsolute(bool value)
     {
-        _binding = _binding.WithFlags(_binding.flags.WithFlag(1ul, value));
+        _binding = _binding.WithFlags(_binding.flags.WithFlag((ulong) Binding.BindingFlags.Absolute, value));
         UpdateIoGraph();
 
         if (bindingConfigPanel != null)
@@ -347,7 +347,7 @@ public class BindingEntry : MonoBehaviour
 
     void SetFlagInvert(bool value)
     {
-        _binding = _binding.WithFlags(_binding.flags.WithFlag(2ul, value));
+        _binding = _binding.WithFlags(_binding.flags.WithFlag((ulong) Binding.BindingFlags.Invert, value));
         UpdateIoGraph();
 
         if (bindingConfigPanel != null)
@@ -357,8 +357,8 @@ public class BindingEntry : MonoBehaviour
     void SetFlagClamp(ClampMode mode)
     {
         var flags = _binding.flags
-            .WithFlag(8ul, mode == ClampMode.ClampNegative)
-            .WithFlag(4ul, mode == ClampMode.ClampPositive);
+            .WithFlag((ulong) Binding.BindingFlags.ClampNegative, mode == ClampMode.ClampNegative)
+            .WithFlag((ulong) Binding.BindingFlags.ClampPositive, mode == ClampMode.ClampPositive);
         _binding = _binding.WithFlags(flags);
         
         UpdateIoGraph();
