@@ -117,15 +117,15 @@ public static class KernelKeycode {
 
         var d = new System.Collections.Generic.Dictionary<int, System.Collections.Generic.List<byte>>();
 
-        d[1] = new System.Collections.Generic.List<byte>() { 1 };
-        d[2] = new System.Collections.Generic.List<byte>() { 2 };
-        d[3] = new System.Collections.Generic.List<byte>() { 3 };
-        d[4] = new System.Collections.Generic.List<byte>() { 4 };
-        d[5] = new System.Collections.Generic.List<byte>() { 5 };
-        d[6] = new System.Collections.Generic.List<byte>() { 6 };
-        d[7] = new System.Collections.Generic.List<byte>() { 7 };
-        d[8] = new System.Collections.Generic.List<byte>() { 8 };
-        d[9] = new System.Collections.Generic.List<byte>() { 9 };
+        d[KernelKeycode.KEY_ESC] = new System.Collections.Generic.List<byte>() { KernelKeycode.KEY_ESC };
+        d[KernelKeycode.KEY_1] = new System.Collections.Generic.List<byte>() { KernelKeycode.KEY_1 };
+        d[KernelKeycode.KEY_2] = new System.Collections.Generic.List<byte>() { KernelKeycode.KEY_2 };
+        d[KernelKeycode.KEY_3] = new System.Collections.Generic.List<byte>() { KernelKeycode.KEY_3 };
+        d[KernelKeycode.KEY_4] = new System.Collections.Generic.List<byte>() { KernelKeycode.KEY_4 };
+        d[KernelKeycode.KEY_5] = new System.Collections.Generic.List<byte>() { KernelKeycode.KEY_5 };
+        d[KernelKeycode.KEY_6] = new System.Collections.Generic.List<byte>() { KernelKeycode.KEY_6 };
+        d[KernelKeycode.KEY_7] = new System.Collections.Generic.List<byte>() { KernelKeycode.KEY_7 };
+        d[KernelKeycode.KEY_8] = new System.Collections.Generic.List<byte>() { KernelKeycode.KEY_8 };
         d[KernelKeycode.KEY_9] = new System.Collections.Generic.List<byte>() { KernelKeycode.KEY_9 };
         d[KernelKeycode.KEY_0] = new System.Collections.Generic.List<byte>() { KernelKeycode.KEY_0 };
         d[KernelKeycode.KEY_MINUS] = new System.Collections.Generic.List<byte>() { KernelKeycode.KEY_MINUS };
