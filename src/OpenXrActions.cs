@@ -16,18 +16,18 @@ public class OpenXrActions : OpenXrJsonBase
         var settings = new JsonSerializerSettings();
         settings.Converters.Add(new ActionBindingJsonConverter());
         
-        var suggestedBindings = JsonConvert.DeserializeObject<OpenXrActions>(jsonString, settings);
+        var openXrActions = JsonConvert.DeserializeObject<OpenXrActions>(jsonString, settings);
 
-        if (suggestedBindings is null)
+        if (openXrActions is null)
             throw new FormatException("JSON candidate deserialization failed");
 
-        if (suggestedBindings.application.name is null)
+        if (openXrActions.application.name is null)
             throw new FormatException("JSON candidate is missing the 'application.name' key");
 
-        if (suggestedBindings.actions is null)
+        if (openXrActions.actions is null)
             throw new FormatException("JSON candidate  is missing the 'actions' key");
 
-        return suggestedBindings;
+        return openXrActions;
     }
 
     public Dictionary<string, ActionSet> actions = new Dictionary<string, ActionSet>();

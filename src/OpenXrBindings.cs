@@ -17,22 +17,22 @@ public class OpenXrBindings : OpenXrJsonBase
         var settings = new JsonSerializerSettings();
         settings.Converters.Add(new BindingJsonConverter());
         
-        var suggestedBindings = JsonConvert.DeserializeObject<OpenXrBindings>(jsonString, settings);
+        var openXrBindings = JsonConvert.DeserializeObject<OpenXrBindings>(jsonString, settings);
 
-        if (suggestedBindings is null)
+        if (openXrBindings is null)
             throw new FormatException("JSON candidate deserialization failed");
 
-        if (suggestedBindings.application.name is null)
+        if (openXrBindings.application.name is null)
             throw new FormatException("JSON candidate is missing the 'application.name' key");
 
-        if (suggestedBindings.bindings is null)
+        if (openXrBindings.bindings is null)
             throw new FormatException("JSON candidate is missing the 'bindings' key");
 
-        foreach (var (key, value) in suggestedBindings.bindings)
-        foreach (var (key2, value2) in value)
-            value2.RemoveAll(item => item == null);
+        foreach (var (actionSetName, endpoints) in openXrBindings.bindings)
+        foreach (var (endpointPath, endpointBindings) in endpoints)
+            endpointBindings.RemoveAll(item => item == null);
 
-        return suggestedBindings;
+        return openXrBindings;
     }
 
     public string ToJsonString()
