@@ -165,7 +165,7 @@ public class JsonIO
 
                 try
                 {
-                    json = ReadActions<T>(jsonCandidate, createFn);
+                    json = ReadJsonFile<T>(jsonCandidate, createFn);
                 }
                 catch (Exception exc)
                 {
@@ -180,7 +180,7 @@ public class JsonIO
         return jsonFiles;
     }
 
-    private static T ReadActions<T>(string file, Func<string, T> createFn)
+    private static T ReadJsonFile<T>(string file, Func<string, T> createFn)
     {
         string data;
 
