@@ -113,8 +113,7 @@ public class BindingConfigPanel : MonoBehaviour
         bindingEntriesScrollView.enabled = false;
         bindingEntriesScrollView.enabled = true;
 
-        var configurator = Configurator.GetInstance();
-        configurator.RebuildEndpointTilesLayout();
+        Configurator.GetInstance().RebuildEndpointTilesLayout();
     }
 
     public void OnAddBinding()
@@ -176,8 +175,8 @@ public class BindingConfigPanel : MonoBehaviour
 
         _userBindings ??= new List<Binding>(_suggestedBindings ?? new List<Binding>());
 
-        var insertPosition = bindingEntry.transform.GetSiblingIndex();
-        _userBindings.RemoveAt(insertPosition);
+        var entryIndex = bindingEntry.transform.GetSiblingIndex();
+        _userBindings.RemoveAt(entryIndex);
         SaveBindings();
     }
 
@@ -188,8 +187,8 @@ public class BindingConfigPanel : MonoBehaviour
 
         _userBindings ??= new List<Binding>(_suggestedBindings ?? new List<Binding>());
 
-        var insertPosition = bindingEntry.transform.GetSiblingIndex();
-        _userBindings[insertPosition] = binding;
+        var entryIndex = bindingEntry.transform.GetSiblingIndex();
+        _userBindings[entryIndex] = binding;
         SaveBindings();
     }
 }
