@@ -91,9 +91,9 @@ public class EndpointTile : MonoBehaviour, IPointerEnterHandler, IPointerExitHan
 
     private void ReleaseUsedLabels()
     {
-        foreach (var icon in _usedLabels)
+        foreach (var label in _usedLabels)
         {
-            _labelPool?.Release(icon);
+            _labelPool?.Release(label);
         }
 
         _usedLabels.Clear();
