@@ -106,9 +106,9 @@ public class CaptureButton : MonoBehaviour
 		UpdateCaptureState();
 	}
 
-	private void CaptureUpdated(int update)
+	private void CaptureUpdated(int kernelKeycode)
 	{
-		CapturedSequence.Add(update);
+		CapturedSequence.Add(kernelKeycode);
 		OnCapture.Invoke(CapturedSequence);
 	}
 
