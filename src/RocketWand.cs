@@ -24,7 +24,7 @@ public class RocketWand : MonoBehaviour {
 		var transform = gameObject.transform;
 		// Randomize scale and move
 		var random = UnityEngine.Random.Range(randomMin, randomMax);
-		base.transform.localScale = new Vector3(baseScale, baseScale, baseScale) * random;
+		transform.localScale = new Vector3(baseScale, baseScale, baseScale) * random;
 		Vector3 position = new Vector3(UnityEngine.Random.Range(minX, maxX), spawnY, _baseZ + random * (-zRange));
 		if (firstSpawn) {
 			float difference = UnityEngine.Random.Range(spawnY, rewindY);
@@ -40,7 +40,7 @@ public class RocketWand : MonoBehaviour {
 
 	// Start is called before the first frame update
 	void Start() {
-		_baseZ = base.transform.position.z;
+		_baseZ = transform.position.z;
 		Rewind(true);
 	}
 
