@@ -45,7 +45,7 @@ public class FxSpawner : MonoBehaviour {
   void Spawn() {
     // Each axis ranges over plus or minus half of m_BoxExtents, so the box is m_BoxExtents wide
     // and centred on the spawner, matching the gizmo's size.
-    Vector3 extents = new Vector3(
+    Vector3 offset = new Vector3(
       UnityEngine.Random.Range(-0.5f, 0.5f) * m_BoxExtents.x,
       UnityEngine.Random.Range(-0.5f, 0.5f) * m_BoxExtents.y,
       UnityEngine.Random.Range(-0.5f, 0.5f) * m_BoxExtents.z
@@ -54,7 +54,7 @@ public class FxSpawner : MonoBehaviour {
     for (int i = 0; i < m_FxPrefabs.Length; i++) {
        GameObject fxObj = Instantiate(m_FxPrefabs[i]);
        fxObj.transform.parent = this.transform;
-       fxObj.transform.localPosition = extents;
+       fxObj.transform.localPosition = offset;
        fxObj.transform.localRotation = Quaternion.Euler(m_OrientationEulers);
     }
   }

@@ -23,15 +23,15 @@ public class FxTrigger : MonoBehaviour
 			return;
 		}
 
-		foreach ( GameObject go in m_FxPrefabs )
+		foreach ( GameObject prefab in m_FxPrefabs )
 		{
-			GameObject go2 = GameObject.Instantiate( go );
+			GameObject fxObj = GameObject.Instantiate( prefab );
 
-			go2.transform.parent = m_DynamicRoot;
-			go2.transform.localPosition = Vector3.zero;
-			go2.transform.localRotation = Quaternion.identity;
-			go2.transform.localScale = Vector3.one;
-			go2.transform.position = transform.position;
+			fxObj.transform.parent = m_DynamicRoot;
+			fxObj.transform.localPosition = Vector3.zero;
+			fxObj.transform.localRotation = Quaternion.identity;
+			fxObj.transform.localScale = Vector3.one;
+			fxObj.transform.position = transform.position;
 		}
 	}
 }

@@ -167,14 +167,14 @@ public class LevelModule : MonoBehaviour
 		
 		int index = 0;
 		
-		for ( int x = 0; x <= hC; x += 1 )
+		for ( int row = 0; row <= hC; row += 1 )
 		{
-			for ( int y = 0; y <= wC; y += 1 )
+			for ( int column = 0; column <= wC; column += 1 )
 			{
-				float xD = y;
+				float xD = column;
 				float xP = widthDir * ( xD > width ? width : xD );
 				
-				float yD = x;
+				float yD = row;
 				float yP = heightDir * ( yD > height ? height : yD );
 				
 				vertices[ index ] = q * new Vector3( xP, 0, yP );
@@ -186,23 +186,23 @@ public class LevelModule : MonoBehaviour
 			}
 		}
 		
-		bool NV = ( ( widthDir < 0.0f ) ^ ( heightDir < 0.0f ) );
+		bool mirrored = ( ( widthDir < 0.0f ) ^ ( heightDir < 0.0f ) );
 		
 		index = 0;
 		
-		for ( int x = 0; x < hC; x += 1 )
+		for ( int row = 0; row < hC; row += 1 )
 		{
-			for ( int y = 0; y < wC; y += 1 )
+			for ( int column = 0; column < wC; column += 1 )
 			{
-				int vIndex = ( x * ( wC + 1 ) ) + y;
+				int vIndex = ( row * ( wC + 1 ) ) + column;
 				
 				triangles[ index ] = vIndex;
-				triangles[ index + 1 ] = vIndex + ( NV ? 1 : ( wC + 1 ) );
+				triangles[ index + 1 ] = vIndex + ( mirrored ? 1 : ( wC + 1 ) );
 				triangles[ index + 2 ] = vIndex + ( wC + 2 );
 				
 				triangles[ index + 3 ] = vIndex;
 				triangles[ index + 4 ] = vIndex + ( wC + 2 );
-				triangles[ index + 5 ] = vIndex + ( NV ? ( wC + 1 ) : 1 );
+				triangles[ index + 5 ] = vIndex + ( mirrored ? ( wC + 1 ) : 1 );
 				
 				index = index + 6;
 			}

@@ -50,8 +50,8 @@ public class PistonLerp : MonoBehaviour
 
         if (t < riseEnd)
         {
-            float lerpValue1to0 = Mathf.InverseLerp(0f, riseEnd, t);
-            lerpValue = Mathf.Lerp(0f, 1f, lerpValue1to0);
+            float progress = Mathf.InverseLerp(0f, riseEnd, t);
+            lerpValue = Mathf.Lerp(0f, 1f, progress);
         }
         else if (t < highEnd)
         {
@@ -61,8 +61,8 @@ public class PistonLerp : MonoBehaviour
         {
             // At t = 0.875 with the defaults, InverseLerp(0.75, 1.0, t) gives 0.5, so the piston
             // is halfway down.
-            float lerpValue1to0 = Mathf.InverseLerp(highEnd, fallEnd, t);
-            lerpValue = Mathf.Lerp(1f, 0f, lerpValue1to0);
+            float progress = Mathf.InverseLerp(highEnd, fallEnd, t);
+            lerpValue = Mathf.Lerp(1f, 0f, progress);
         }
         else if (t < lowEnd)
         {
